@@ -1,0 +1,9 @@
+using UnityEngine;
+using System;
+
+[Serializable]
+public class TipsData
+{
+    public int number;
+    public string desc;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+[System.Serializable]
+public class UnitData : StatData
+{
+    public enum UnitType
+    {
+        KoreaArmy,
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using System;
+
+[Serializable]
+public class userData
+{
+    public string userId;
+    public int gold;
+    public string time;
+    public bool isNew;
+    public StatData Copy()
+    {
+        return (StatData)this.MemberwiseClone();
+    }
+}
