@@ -410,7 +410,7 @@ public class BattleManager : MonoBehaviour
                 {
                     for (int j = 0; j < monsterObjects[i].unitSet.Length; j++)
                     {
-                        GameObject newUnitObj = Instantiate(monsterObjects[i].unitSet[j], monsters);
+                        GameObject newUnitObj = Instantiate(monsterObjects[i].unitSet[j], this.monsters);
                         newUnitObj.transform.localScale = new Vector3(newUnitObj.transform.localScale.x * -1, newUnitObj.transform.localScale.y, newUnitObj.transform.localScale.z);
                         newUnitObj.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
                         monsterObjects[i].units.Add(newUnitObj.GetComponentInChildren<Stats>());

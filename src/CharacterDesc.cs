@@ -59,13 +59,13 @@ public class CharacterDesc : MonoBehaviour
                 sda.desc.text = sda.desc.text.Replace("buffCount" + s, arr[i].casting[s].buffCount.ToString());
                 sda.desc.text = sda.desc.text.Replace("buffTime" + s, arr[i].casting[s].buffTime.ToString());
               
-                // BUFF_NONE has no entry looked up in the buff list, so its buff name and time
+                // NORMAL has no entry looked up in the buff list, so its buff name and time
                 // tokens stay as written.
-                if (arr[i].casting[s].buff != Buff.BuffType.BUFF_NONE)
+                if (arr[i].casting[s].buff != Buff.BuffType.NORMAL)
                 {
                     sda.desc.text = sda.desc.text.Replace("buff" +s, BuffManager.buffList[arr[i].casting[s].buff].GetComponent<Buff>().buffName );
                 }
-                if (arr[i].casting[s].buff != Buff.BuffType.BUFF_NONE)
+                if (arr[i].casting[s].buff != Buff.BuffType.NORMAL)
                 {
                     sda.desc.text = sda.desc.text.Replace("defaultBufffTime" + s, BuffManager.buffList[arr[i].casting[s].buff].GetComponent<Buff>().time.ToString());
                 }

@@ -5,97 +5,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-/// <summary>
-/// This is the event and position message shared through the socket. floor and section are 1-based,
-/// and 0 means not placed.
-/// </summary>
-[System.Serializable]
-public class GameData
-{
-    public string userId = null;
-    public int floor = 0;
-    public int section = 0;
-    public string targetId = null;
-    public int towerId = 0;
-    public int value = 0; //플레이어 stat.data
-    public int goldValue = 0;
-    public string state = null;
-
-    public string style = null; //서버 socket 처리
-
-    public bool myProperty = false; // 본인이 보낸 데이터인지
-    public GameManager.EventSend send = GameManager.EventSend.SendPositive; //공격형 이벤트, 긍정형 이벤트, 즉각처리 이벤트
-}
-
-[System.Serializable]
-public class MapData
-{
-    public int towerId;
-    public string towerName;
-    public int maxPlayer;
-    public int currentPlayer;
-    public int style;
-    public int maxFloor;
-    public int mission;
-    public int rewardItem;
-
-    public MapData(int _towerId, string _towerName, int _maxPlayer, int _currentPlayer, int _style, int _maxfloor, int _mission, int _rewardItem)
-    {
-        this.towerId = _towerId;
-        this.towerName = _towerName;
-        this.maxPlayer = _maxPlayer;
-        this.currentPlayer = _currentPlayer;
-        this.style = _style;
-        this.maxFloor = _maxfloor;
-        this.mission = _mission;
-        this.rewardItem = _rewardItem;
-    }
-}
-
-[System.Serializable]
-public class ItemData
-{
-    public string userId = null;
-    public Item.ItemType item;
-    public int itemValue = 0;
-    public Item.EquipType equipType = Item.EquipType.NONE;
-    public Item.EquipState equipState = Item.EquipState.NONE;
-    public int equipNumber = 0;
-    //key
-    public ItemData(Item.ItemType item)
-    {
-        this.item = item;
-    }
-}
-
-[System.Serializable]
-public class EquipData
-{
-    public string userId;
-    public Item.ItemType character1;
-    public Item.ItemType character2;
-    public Item.ItemType character3;
-    public Item.ItemType character4;
-    public Item.ItemType character5;
-    public Item.ItemType orb;
-}
-
-
-[System.Serializable]
-public class StatData
-{
-    public int level;
-    public int nextLevelExp;
-    public int currentExp;
-    public float HP;
-    public float maxHP;
-    public float attValue;
-    public float healthValue;
-    public float guardValue;
-    public float magicResValue;
-    public float moveValue;
-    public float speedValue;
-}
 public class GameManager : MonoBehaviour
 {
     [Header("User State In Game")]
@@ -863,7 +772,7 @@ public class GameManager : MonoBehaviour
         else if (state == BattleManager.BattleEndType.MONSTERDIE)
         {
             // Clearing the last floor counts only on section 4. clear stops the clear screen from
-            // showing a second time.
+            // showing a second time; the run's end (GOHOME or CLEAR below) resets it.
             if(selectedMap.maxFloor == playerStats.curFloor && playerStats.curSection == 4 && !clear)
             {
                 BattleClear();
@@ -883,6 +792,7 @@ public class GameManager : MonoBehaviour
             mainMenu.SetActive(true);
 
             battleResult.isDead = false;
+            clear = false;
             BattleResultStart();
 
             EquipData ed = new EquipData();
@@ -1278,6 +1188,10 @@ public class GameManager : MonoBehaviour
                 valueSet = value;
                 break;
         }
+        // A state to be stored (DB.NEED) is merged with each section's own first, so frost puts out
+        // fire and fire thaws frost in what is stored and shown.
+        if (isNeedDB == DB.NEED)
+            eventList = sectionList.ConvertAll(s => SectionCheck(s, state));
 
         SqlManager.Instance.TowerEventStartRequest(sectionList, eventList, isNeedDB, send, targetUserId, valueSet);
     }
@@ -1617,7 +1531,7 @@ public class GameManager : MonoBehaviour
             }
         }
         // Local bag actions finish at once, so the lock is released here.
-        if(bag.type == InventoryBag.BagType.LOCAL)
+        if(bag.type == InventoryBag.BagType.LOCAL || item.data.equipType == Item.EquipType.USE) // a stored potion sends nothing
         {
             this.loading = false;
         }

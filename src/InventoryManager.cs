@@ -417,14 +417,14 @@ public class InventoryManager : MonoBehaviour
         }
         // Equipped orb and characters join the results after the bag items, so they can also be
         // lost.
-        if (GameManager.instance.equipmentManager.localOrb.item != Item.ItemList.NONE)
+        if (GameManager.instance.equipmentManager.localOrb.item != Item.ItemType.NONE)
         {
             resultInventory.Add(GameManager.instance.equipmentManager.localOrb);
         }
         List<ItemData> list = GameManager.instance.equipmentManager.localCharacterList;
         foreach (ItemData i in list)
         {
-            if (i.item != Item.ItemList.NONE)
+            if (i.item != Item.ItemType.NONE)
             {
                 resultInventory.Add(i);
             }

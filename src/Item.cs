@@ -39,6 +39,7 @@ public class Item : MonoBehaviour
         WINTERCLOTH,
         FIREARMOR,
         PURPLELIQUID,
+        SOLD_OUT,
     }
 
     public enum Epic
@@ -123,14 +124,14 @@ public class Item : MonoBehaviour
     /// </summary>
     public void Equip(Stats player)
     {
-        if (data.buff != BuffUI.StatusType.NONE)
+        if (data.buff != Buff.BuffType.NORMAL)
         {
             player.GetBuff(data.buff, player.data.characterName, data.time, data.value, data.count);
         }
     }
     public void UnEquip(Stats player)
     {
-        if(data.buff != BuffUI.StatusType.NONE)
+        if(data.buff != Buff.BuffType.NORMAL)
         {
             // The buff is removed only if the player has it. The 0 argument is passed straight to
             // DeActiveBuff.

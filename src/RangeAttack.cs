@@ -190,15 +190,15 @@ public class RangeAttack : MonoBehaviour
                                     
                                     EffectMake(target);
 
-                                    if (skill.buff != Buff.BuffType.None && skill.buffTarget == Skill.SkillBuffTarget.Target)
+                                    if (skill.buff != Buff.BuffType.NORMAL && skill.buffTarget == Skill.SkillBuffTarget.Target)
                                     {
                                         target.GetBuff(skill.buff, parent.data.characterName, skill.buffTime, skill.buffValue, skill.buffCount);
                                     }
-                                    else if (skill.buff != Buff.BuffType.None && skill.buffTarget == Skill.SkillBuffTarget.Self)
+                                    else if (skill.buff != Buff.BuffType.NORMAL && skill.buffTarget == Skill.SkillBuffTarget.Self)
                                     {
                                         parent.GetBuff(skill.buff, parent.data.characterName, skill.buffTime, skill.buffValue, skill.buffCount);
                                     }
-                                    else if(skill.buff != Buff.BuffType.None && skill.buffTarget == Skill.SkillBuffTarget.AllTarget)
+                                    else if(skill.buff != Buff.BuffType.NORMAL && skill.buffTarget == Skill.SkillBuffTarget.AllTarget)
                                     {
                                         // AllTarget buffs the whole side the target is on: Left
                                         // means playerObjects and Right means monsterObjects.
@@ -217,7 +217,7 @@ public class RangeAttack : MonoBehaviour
                                             }
                                         }
                                     }
-                                    else if(skill.buff != Buff.BuffType.None && skill.buffTarget == Skill.SkillBuffTarget.All)
+                                    else if(skill.buff != Buff.BuffType.NORMAL && skill.buffTarget == Skill.SkillBuffTarget.All)
                                     {
                                         List<Stats> objcs = BattleManager.instance.FindAllCharacter();
                                         for (int i = 0; i < objcs.Count; i++)
@@ -258,15 +258,15 @@ public class RangeAttack : MonoBehaviour
 
                     EffectMake(target);
 
-                    if (skill.buff != Buff.BuffType.None && skill.buffTarget == Skill.SkillBuffTarget.Target)
+                    if (skill.buff != Buff.BuffType.NORMAL && skill.buffTarget == Skill.SkillBuffTarget.Target)
                     {
                         target.GetBuff(skill.buff, parent.data.characterName, skill.buffTime, skill.buffValue, skill.buffCount);
                     }
-                    else if (skill.buff != Buff.BuffType.None && skill.buffTarget == Skill.SkillBuffTarget.Self)
+                    else if (skill.buff != Buff.BuffType.NORMAL && skill.buffTarget == Skill.SkillBuffTarget.Self)
                     {
                         parent.GetBuff(skill.buff, parent.data.characterName, skill.buffTime, skill.buffValue, skill.buffCount);
                     }
-                    else if (skill.buff != Buff.BuffType.None && skill.buffTarget == Skill.SkillBuffTarget.AllTarget)
+                    else if (skill.buff != Buff.BuffType.NORMAL && skill.buffTarget == Skill.SkillBuffTarget.AllTarget)
                     {
                         if (target.location == Stats.Location.Left)
                         {
@@ -283,7 +283,7 @@ public class RangeAttack : MonoBehaviour
                                 BattleManager.instance.monsterObjects[i].GetBuff(skill.buff, parent.data.characterName, skill.buffTime, skill.buffValue, skill.buffCount);
                             }
                         }
-                    }else if (skill.buff != Buff.BuffType.None && skill.buffTarget == Skill.SkillBuffTarget.All)
+                    }else if (skill.buff != Buff.BuffType.NORMAL && skill.buffTarget == Skill.SkillBuffTarget.All)
                     {
                         List<Stats> objcs = BattleManager.instance.FindAllCharacter();
                         for (int i = 0; i < objcs.Count; i++)

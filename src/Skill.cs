@@ -9,7 +9,7 @@ public class Skill
     #region PUBLIC_ENUM
     public enum AttackType
     {
-        MELEE, RANGE
+        MELEE, RANGE, Charge
     }
 
     public enum SkillType

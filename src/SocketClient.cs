@@ -134,6 +134,12 @@ public class SocketClient : MonoBehaviour
                         GameManager.instance.SetBuffer(str);
                         Debug.Log("Socket Coming : " + str);
                     }
+                    else
+                    {
+                        // A read of 0 bytes means the server closed the connection: drop it and
+                        // queue the reconnect, as for a read error.
+                        Out();
+                    }
                 }
                 catch
                 {

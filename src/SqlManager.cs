@@ -747,8 +747,8 @@ public class SqlManager : MonoBehaviour {
         form.AddField("userId", GameManager.userId);
         form.AddField("towerId", GameManager.selectedMap.towerId);
         form.AddField("maxFloor",GameManager.selectedMap.maxFloor);
-        form.AddField("curFloor", GameManager.instance.playerStats.data.curFloor.ToString());
-        form.AddField("curSection", GameManager.instance.playerStats.data.curSection.ToString());
+        form.AddField("curFloor", GameManager.instance.playerStats.curFloor.ToString());
+        form.AddField("curSection", GameManager.instance.playerStats.curSection.ToString());
 
         Debug.Log("WWW FORM HEADER : " + form.headers);
 
@@ -1148,6 +1148,7 @@ public class SqlManager : MonoBehaviour {
             StartCoroutine(InitBattleInventory());
         }
         else {
+            GameManager.instance.loading = false; // a move that does not fit releases GameManager's item lock
             GameManager.instance.LoadingEnd();
         }
     }
@@ -1214,6 +1215,7 @@ public class SqlManager : MonoBehaviour {
             StartCoroutine(InitBattleInventory());
         }
         else {
+            GameManager.instance.loading = false; // a move that does not fit releases GameManager's item lock
             GameManager.instance.LoadingEnd();
         }
 

@@ -20,6 +20,7 @@ public class StatData
         SHIELDMAN,
         PurpleSlime,
         PurpleSlime_U,
+        IntendSoldier,
     }
 
     public Character character;

@@ -841,8 +841,8 @@ public class Stats : MonoBehaviour, IPointerClickHandler {
             }
             int ran = Random.Range(0, ItemManager.epicList[tep].Count);
             Item.ItemType temp = ItemManager.epicList[tep][ran];
-            // NULL entries in a grade list count as a no-drop result.
-            if (temp != Item.ItemType.NULL)
+            // NONE entries in a grade list count as a no-drop result.
+            if (temp != Item.ItemType.NONE)
                 BattleManager.instance.items.Add(temp);
 
         }
@@ -936,7 +936,7 @@ public class Stats : MonoBehaviour, IPointerClickHandler {
 
             }
         }
-        else if (skill.target == Skill.SkillTarget.NULL || skill.target == Skill.SkillTarget.Ally || skill.target == Skill.SkillTarget.Parent || skill.target == Skill.SkillTarget.Self) {
+        else if (skill.target == Skill.SkillTarget.Enemy || skill.target == Skill.SkillTarget.Ally || skill.target == Skill.SkillTarget.Parent || skill.target == Skill.SkillTarget.Self) {
             for (int i = 0; i < bulletData.multiShot; i++) {
                 Stats targetCharacter=null;
                 if (target.Count > 0) {
@@ -970,14 +970,14 @@ public class Stats : MonoBehaviour, IPointerClickHandler {
 
 
 
-                    // _DEXHAND adds a second bullet tilted 5 degrees. For NULL-target casts, the
+                    // _DEXHAND adds a second bullet tilted 5 degrees. For Enemy-target casts, the
                     // last bullet becomes a fixed-value SKILL hit worth the buff's value.
                     int darkCnt = 1;
                     if (myBuff.ContainsKey(Buff.BuffType._DEXHAND)) {
                         darkCnt++;
                     }
                     for (int j = 0; j < darkCnt; j++) {
-                        if (myBuff.ContainsKey(Buff.BuffType._DEXHAND) && j + 1 == darkCnt && casting.target == Skill.SkillTarget.NULL) {
+                        if (myBuff.ContainsKey(Buff.BuffType._DEXHAND) && j + 1 == darkCnt && casting.target == Skill.SkillTarget.Enemy) {
                             type = RangeAttack.RangeType.SKILL;
                             casting.valueType = Skill.SkillValueType.FIX;
                             casting.value = myBuff[Buff.BuffType._DEXHAND].value;

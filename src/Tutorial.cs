@@ -426,9 +426,9 @@ public class Tutorial : MonoBehaviour
           CreateTutorialBox(desc, true, order, TutorialOrder.Challenge_CharacterConfirm);
 
           ButtonFadeIn(box.gameObject, GameManager.instance.selectCharacterGotcha.paperRight.gameObject, UpOrDown.Up, order, box.GetComponentInChildren<Button>());
-          // The box button is disabled here, so this step cannot advance through it until
-          // something enables it again.
-          box.GetComponentInChildren<Button>().interactable = false;
+          // The box button stays disabled until the envelope has opened (EnvelopeOpen enables
+          // it); when it is already open, nothing would enable it again.
+          box.GetComponentInChildren<Button>().interactable = SelectCharacterGotcha.envelopeOpen;
 
           StartCoroutine(TutorialStart());
         }

@@ -1,0 +1,76 @@
+// The host's part: stands in for the touch screen. Typed commands, one a line, are delivered as
+// Unity's event system would deliver touches; `show` prints what the screen shows. The example and
+// the tests run the same commands.
+using System;
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class Commands
+{
+    static readonly List<KeyCode> pressed = new List<KeyCode>();
+
+    /// <summary>Runs one frame; keys pressed by `key` are released after it.</summary>
+    public static void Frame(float deltaTime)
+    {
+        PlayerLoop.Frame(deltaTime);
+        foreach (KeyCode key in pressed) Input.SetKey(key, false);
+        pressed.Clear();
+    }
+
+    /// <summary>Runs `type`, `click`, `drag`, `key` or `show` on the scene; returns what `show`
+    /// prints, otherwise null.</summary>
+    public static string Run(Scene scene, string line)
+    {
+        string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+        switch (words.Length == 0 ? "" : words[0])
+        {
+            case "": return null;
+            case "show": return Show(scene);
+            case "type": Find(scene, words[1]).GetComponent<InputField>().text = words.Length > 2 ? words[2] : ""; return null;
+            case "click": PointerInput.Click(Find(scene, words[1])); return null;
+            case "drag": PointerInput.Drag(Find(scene, words[1]), Find(scene, words[2])); return null;
+            case "key":
+                KeyCode code = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
+                Input.SetKey(code, true);
+                pressed.Add(code);
+                return null;
+            default: throw new ArgumentException("unknown command: " + words[0]);
+        }
+    }
+
+    /// <summary>The first active object of that name, in hierarchy order.</summary>
+    public static GameObject Find(Scene scene, string name)
+    {
+        foreach (GameObject go in Active(scene.root.transform))
+            if (go.name == name) return go;
+        throw new ArgumentException("no active object named " + name);
+    }
+
+    /// <summary>What the screen shows: "name: text" for every active Text or InputField that is not
+    /// empty, "[name]" for every active Button ("[name -]" when it is not interactable).</summary>
+    public static string Show(Scene scene)
+    {
+        StringBuilder screen = new StringBuilder();
+        foreach (GameObject go in Active(scene.root.transform))
+        {
+            Text text = go.GetComponent<Text>();
+            InputField input = go.GetComponent<InputField>();
+            string shown = text != null ? text.text : input != null ? input.text : null;
+            if (!string.IsNullOrEmpty(shown)) screen.AppendLine(go.name + ": " + shown.Replace("\n", " "));
+            Button button = go.GetComponent<Button>();
+            if (button != null) screen.AppendLine("[" + go.name + (button.interactable ? "]" : " -]"));
+        }
+        return screen.ToString();
+    }
+
+    static IEnumerable<GameObject> Active(Transform parent)
+    {
+        if (!parent.gameObject.activeInHierarchy) yield break;
+        yield return parent.gameObject;
+        for (int i = 0; i < parent.childCount; i++)
+            foreach (GameObject go in Active(parent.GetChild(i))) yield return go;
+    }
+}

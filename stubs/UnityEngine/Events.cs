@@ -1,0 +1,44 @@
+// Stand-in for the Unity engine: UnityAction delegates and UnityEvent (runtime listeners only).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    /// <summary>
+    /// Listeners added at run time, called in the order added. Invoke calls a copy of the list, so a
+    /// listener may add or remove listeners while it runs.
+    /// </summary>
+    [Serializable]
+    public class UnityEvent
+    {
+        private readonly List<UnityAction> calls = new List<UnityAction>();
+
+        public void AddListener(UnityAction call) { calls.Add(call); }
+        public void RemoveListener(UnityAction call) { calls.RemoveAll(c => c == call); }
+        public void RemoveAllListeners() { calls.Clear(); }
+
+        public void Invoke()
+        {
+            foreach (UnityAction call in calls.ToArray()) call();
+        }
+    }
+
+    /// <summary>Abstract in Unity; a plain class here, used as a base (EventTrigger.TriggerEvent).</summary>
+    [Serializable]
+    public class UnityEvent<T0>
+    {
+        private readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call) { calls.Add(call); }
+        public void RemoveListener(UnityAction<T0> call) { calls.RemoveAll(c => c == call); }
+        public void RemoveAllListeners() { calls.Clear(); }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> call in calls.ToArray()) call(arg0);
+        }
+    }
+}

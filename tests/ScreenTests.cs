@@ -1,0 +1,171 @@
+// The rest of the screen (shared/jobs.md §15) through the scene and the server stand-in: tips,
+// alerts and game texts, the exit panel on the back key, and the reconnect after a dropped socket.
+using System;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+[Collection("game")]
+public class ScreenTests
+{
+    /// <summary>Logs in a player whose tutorial is done; setup changes the account first.</summary>
+    static void LogIn(Driver d, string id, Action<Account> setup = null)
+    {
+        lock (d.server.State.Sync)
+        {
+            Account account = d.server.State.CreateAccount(id, "pw");
+            account.isNew = false;
+            if (setup != null) setup(account);
+        }
+        d.Run("type inputID " + id);
+        d.Run("type inputPass pw");
+        d.Run("click loginButton");
+        Assert.True(d.Until(() => d.gm.mainMenu.activeSelf && !d.gm.loadingPanel.activeSelf), "no main menu");
+    }
+
+    static void PickTower(Driver d)
+    {
+        d.Run("click selectMapButton");
+        Assert.True(d.Until(() => d.gm.selectMap.map[0].gameObject.activeSelf && !d.gm.loadingPanel.activeSelf), "no tower list");
+        d.Run("click map0");
+        Assert.True(d.Until(() => Tower.floor.Count > 0 && !d.gm.loadingPanel.activeSelf), "no tower");
+    }
+
+    [Fact]
+    public void ATipSlidesInForFourSecondsAndTheLocationPanelSlidesAwayAndBack()
+    {
+        using (Driver d = new Driver())
+        {
+            d.Start();
+            LogIn(d, "alice");
+            Tips tips = d.scene.tips;
+            Vector2 rest = tips.tipPanel.anchoredPosition;
+            tips.TipStart();
+            d.Frame();
+            Assert.Matches("title: Tip#[1-4]", d.Show());
+            Assert.Contains(tips.desc.text, Tables.Tips().Select(t => t.desc));
+            Assert.True(d.Until(() => tips.tipPanel.anchoredPosition.y == -tips.tipObject.rect.height, 40), "the tip did not slide in");
+            Assert.NotEqual(rest, tips.tipPanel.anchoredPosition);
+            d.Until(() => false, 70);
+            Assert.True(tips.tipObject.gameObject.activeSelf, "the tip left before 4 s");
+            Assert.True(d.Until(() => !tips.tipObject.gameObject.activeSelf, 60), "the tip did not leave");
+            Assert.Equal(rest, tips.tipPanel.anchoredPosition);
+            Assert.DoesNotContain("title: Tip#", d.Show());
+
+            PickTower(d);
+            d.Run("click challengeButton");
+            Assert.Contains("playerName: alice", d.Show());
+            Assert.Contains("location: 0 - 0", d.Show());
+            Vector2 open = tips.locationPanel.anchoredPosition;
+            d.Run("click locationButton");
+            Assert.True(d.Until(() => tips.locationPanel.anchoredPosition.x == -tips.locationPanel.rect.width, 20), "the location panel did not close");
+            d.Run("click locationButton");
+            Assert.True(d.Until(() => tips.locationPanel.anchoredPosition.Equals(open), 20), "the location panel did not open");
+        }
+    }
+
+    [Fact]
+    public void AlertsCloseAndAFullBagTypesItsTextWhichAClickSkips()
+    {
+        using (Driver d = new Driver())
+        {
+            d.Start();
+            d.Run("type inputID bob!");
+            d.Run("type inputPass pw");
+            d.Run("click loginButton");
+            Assert.Contains("alertText: 잘못된 문자가 있습니다.", d.Show());
+            d.Run("click closeAlertButton");
+            Assert.False(d.gm.alertPanel.activeSelf);
+
+            // A full storage bag: taking off the equipped wooden armour cannot put it anywhere.
+            LogIn(d, "bob", a => { a.ServerBag = Enumerable.Repeat(1, 16).ToList(); a.Equip.character1 = (int)Item.ItemType.WOODARMOR; });
+            d.Run("click inventoryButton");
+            Assert.True(d.Until(() => d.gm.inventory.activeSelf && d.scene.eq.characterBag[0].obj != null && !d.gm.loadingPanel.activeSelf), "no inventory");
+            d.Run("click characterBag0");
+            d.Run("click unEquipButton");
+            const string full = "가방이 가득 찼습니다.";
+            Text line = d.scene.textManager.gameText;
+            Assert.True(d.Until(() => line.text.Length > 0 && line.text.Length < full.Length, 100), "no typing");
+            Assert.StartsWith(line.text, full);
+            Assert.True(d.Until(() => line.text == full, 40), "the text was not typed out");
+            Assert.Equal(1, TextManager.buffer.Count);
+            d.Run("click TextManager");
+            d.Frame();
+            Assert.True(line.text.Length < full.Length, "a click did not skip to the next text");
+            Assert.Equal(0, TextManager.buffer.Count);
+            Assert.True(d.Until(() => line.text == full, 40));
+            lock (d.server.State.Sync) Assert.Equal((int)Item.ItemType.WOODARMOR, d.server.State.Users["bob"].Equip.character1);
+        }
+    }
+
+    [Fact]
+    public void TheBackKeyOnAndroidOpensTheExitPanelWhichClosesOrQuits()
+    {
+        bool quit = false;
+        Action onQuit = () => quit = true;
+        Application.quitRequested += onQuit;
+        try
+        {
+            using (Driver d = new Driver())
+            {
+                d.Start();
+                d.Run("key Escape");
+                d.Frame();
+                Assert.False(d.gm.exitPanel.activeSelf, "not on Android");
+                Application.platform = RuntimePlatform.Android;
+                d.Run("key Escape");
+                d.Frame();
+                Assert.Contains("[closeExitButton]", d.Show());
+                d.Run("click closeExitButton");
+                Assert.False(d.gm.exitPanel.activeSelf);
+                d.Run("key Escape");
+                d.Frame();
+                d.Run("click endAppButton");
+                Assert.True(quit);
+            }
+        }
+        finally
+        {
+            Application.platform = RuntimePlatform.LinuxPlayer;
+            Application.quitRequested -= onQuit;
+        }
+    }
+
+    [Fact]
+    public void ADroppedSocketShowsTheWifiPanelUntilTheGameRejoinsAndALongLossReloads()
+    {
+        string loaded = null;
+        Action<string> host = SceneManager.loadRequested;
+        SceneManager.loadRequested = name => loaded = name;
+        try
+        {
+            using (Driver d = new Driver())
+            {
+                d.Start();
+                LogIn(d, "alice");
+                PickTower(d);
+                int tower = GameManager.selectedMap.towerId;
+                Assert.True(d.Until(() => d.server.Relay.UsersOf(tower).Contains("alice")), "not joined");
+
+                d.server.Stop();
+                d.server.Start(8012, 9000);
+                Assert.True(d.Until(() => d.gm.wifiCheckPanel.activeSelf, 200), "no wifi panel");
+                Assert.True(d.Until(() => !d.gm.wifiCheckPanel.activeSelf, 400), "the wifi panel stayed");
+                Assert.Contains("alice", d.server.Relay.UsersOf(tower));
+                Assert.Null(loaded);
+
+                // The server stays away: after a long loss the game asks for its first scene.
+                d.server.Stop();
+                Assert.True(d.Until(() => loaded != null, 1200), "no reload");
+                Assert.Equal("logo", loaded);
+            }
+        }
+        finally
+        {
+            SceneManager.loadRequested = host;
+        }
+    }
+}
