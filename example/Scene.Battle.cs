@@ -174,7 +174,6 @@ public partial class Scene
         alarm.textPanel = Make<Text>("textPanel", alarm.transform);
         alarm.textBack = Make<Image>("textBack", alarm.transform);
         alarm.BGM = new AudioClip { name = "battleBGM" };
-        alarm.effect = new AudioClip { name = "battleStartEffect" };
         alarm.gameObject.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController(
             new AnimationClip { name = "BattleStart", length = 1.5f, events = new[] { new AnimationEvent { time = 1.5f, functionName = "CloseAnimation" } } });
         alarm.gameObject.SetActive(false);
@@ -211,6 +210,7 @@ public partial class Scene
             card.effect = battleEffect;
             card.type = type;
             card.targetType = cardTargets[(int)type];
+            card.cardName.text = type.ToString();
             card.outline = card.gameObject.AddComponent<Outline>();
             card.curve = new AnimationCurve(new Keyframe(0, 5), new Keyframe(0.5f, 20));
             Resources.Register("Card/Prefabs", card.gameObject);
@@ -246,8 +246,8 @@ public partial class Scene
                 skills.Add(BattleSkill("귀환", "ReturnHome", Skill.SkillOrNormal.AFTERSKILL, Att.RANGE, Tgt.Enemy, "덩어리가 돌아와 회복시킵니다.",
                     BattleCasting(Skill.SkillType.SKILL, Val.FIX, 0, true, 1, BT.HEAL, On.Target)));
             }
-            string desc = (r.vt == Val.MULTI ? "공격력의 percent0% 피해" : r.vt == Val.ADD ? "공격력 + value0 피해" : r.vt == Val.SHIELDPERCENT ? "방어의 percent0% 추가 피해" : "")
-                + (r.buff == BT.NORMAL ? "" : ", 효과 buffTime0초");
+            string desc = r.vt == Val.MULTI ? "공격력의 percent0% 피해. " : r.vt == Val.ADD ? "공격력 + value0 피해. " : r.vt == Val.SHIELDPERCENT ? "방어의 percent0% 추가 피해. " : "";
+            if (r.buff != BT.NORMAL) desc += "효과 buffTime0초.";
             skills.Add(BattleSkill(r.name, "Skill", Skill.SkillOrNormal.SKILL, r.att, r.target, desc, special.ToArray()));
 
             GameObject fighter = Make(r.c.ToString(), prefabs.transform);

@@ -110,8 +110,10 @@ public class AccountTests
             Assert.Contains("locationText: 선택한 타워가 없습니다 , 0 - 0", screen);
             Assert.DoesNotContain("[loginButton]", screen);
             Assert.Equal(new[] { 1, 1, 6, 9 }, d.scene.inv.inventory.Select(i => (int)i.item));
-            foreach (StatRow row in Tables.Characters().Where(r => MonsterManager.monsterList.ContainsKey((StatData.Character)r.character)))
-                Assert.Equal(row.characterName, MonsterManager.monsterList[(StatData.Character)row.character].GetComponentInChildren<Stats>().data.characterName);
+            GameObject[] fighters = MonsterManager.monsterList.Values.Concat(CharacterManager.characterList.Values.Select(c => c.playerPrefab)).ToArray();
+            Assert.NotEmpty(fighters);
+            foreach (StatData data in fighters.Select(f => f.GetComponentInChildren<Stats>().data))
+                Assert.Equal(Tables.Characters().Single(r => r.character == (int)data.character).description, data.description);
             d.scene.tips.TipStart();
             Assert.True(d.Until(() => d.Show().Contains("title: Tip#")));
             Assert.Equal("bob", File.ReadAllText(Path.Combine(d.dataPath, "loginData.dat")));

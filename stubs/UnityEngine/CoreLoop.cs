@@ -57,7 +57,7 @@ namespace UnityEngine
         internal static readonly List<Camera> cameras = new List<Camera>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
-        static int frameCount;
+        internal static int frameCount;
 
         public static void Frame(float deltaTime)
         {

@@ -42,6 +42,8 @@ namespace UnityEngine
         private string err;
         private byte[] body = new byte[0];
 
+        private readonly int startFrame = PlayerLoop.frameCount;
+
         public WWW(string url, WWWForm form)
         {
             Uri uri;
@@ -65,7 +67,8 @@ namespace UnityEngine
 
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
 
-        public override bool keepWaiting { get { return !isDone; } }
+        /// <summary>As in Unity, a request never completes in the frame that made it.</summary>
+        public override bool keepWaiting { get { return !isDone || PlayerLoop.frameCount == startFrame; } }
 
         private void Send(Uri uri, byte[] data, Dictionary<string, string> headers)
         {
