@@ -279,7 +279,8 @@ public partial class Scene
     /// play its skills: empty sound and drop arrays, the battle particles, every casting's bullet
     /// (fired from the fighter itself) and an Animator with a clip per skill animationName, long
     /// enough for the SkillCast/EndSpeed events SkiilAnimation sets, plus "Dead" whose end calls
-    /// DieAnimationEnd.</summary>
+    /// DieAnimationEnd and "Respawn", which Dead leads to when Respawn clears it, whose end calls
+    /// RespawnComplete.</summary>
     public void FinishFighter(Stats st)
     {
         Serialized(st);
@@ -302,7 +303,8 @@ public partial class Scene
         }
         clips.Add(new AnimationClip { name = "Dead", length = 0.5f, events = new[] { new AnimationEvent { time = 0.5f, functionName = "DieAnimationEnd" } } });
         st.animator = st.GetComponent<Animator>() ?? st.gameObject.AddComponent<Animator>();
-        st.animator.runtimeAnimatorController = new RuntimeAnimatorController(clips.ToArray());
+        clips.Add(new AnimationClip { name = "Respawn", length = 0.5f, events = new[] { new AnimationEvent { time = 0.5f, functionName = "RespawnComplete" } } });
+        st.animator.runtimeAnimatorController = new RuntimeAnimatorController(clips.ToArray()) { exits = { { "Dead", "Respawn" } } };
     }
 
     /// <summary>A skill whose clip casts at frames 6 (one casting) or 4 and 8 (two) and ends at 12, at 12 fps.</summary>

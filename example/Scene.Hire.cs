@@ -49,7 +49,7 @@ public partial class Scene
         inv.checkStartConfim = Make<Image>("checkStartConfim", inv.transform);
         inv.checkConfirm = Make<Image>("checkConfirm", inv.transform);
         inv.closeLocal = Bind(Make("closeLocal", inv.transform, typeof(Image)), gm.CloseLocalInventory);
-        foreach (Component c in new Component[] { inv.checkStartButton, inv.checkStartConfim, inv.checkConfirm }) c.gameObject.SetActive(false);
+        foreach (Component c in new Component[] { inv.checkStartButton, inv.checkStartConfim, inv.checkConfirm, inv.closeLocal }) c.gameObject.SetActive(false);
     }
 
     static CharacterManager.PayStatus PayTier(int amount, CharacterManager.PayType type, string desc, Epic[] epics, float[] epicChances, float[] countChances)

@@ -13,7 +13,9 @@ public partial class Scene
         gm.mapPanel = Make("mapPanel", root.transform).transform;
         gm.uiPanel = Make("uiPanel", root.transform).transform;
         gm.map = Make("map", gm.mapPanel, typeof(AudioListener));
-        gm.mapCamera = Make("mapCamera", gm.mapPanel).transform;
+        gm.cam = Make<Camera>("mapCamera", gm.mapPanel);
+        gm.cam.tag = "MainCamera";
+        gm.mapCamera = gm.cam.transform;
         ui.tempTower = Make("tempTower", gm.map.transform, typeof(Image));
         ui.aimParent = Make("aimParent", gm.map.transform).transform;
         ui.towerPrefab = Prefab<Image>("towerPrefab").gameObject;
@@ -45,7 +47,7 @@ public partial class Scene
         select.map = new MapLump[6];
         for (int i = 0; i < select.map.Length; i++)
         {
-            select.map[i] = Make<MapLump>("map" + i, select.transform);
+            select.map[i] = Make("map" + i, select.transform, typeof(Image), typeof(Button), typeof(MapLump)).GetComponent<MapLump>();
             select.map[i].gameObject.SetActive(false);
         }
         select.mapInfo = Make("mapInfo", select.transform, typeof(Image));

@@ -1,8 +1,6 @@
 // Hiring a character and entering the tower (shared/jobs.md §7, §8) through the scene and the
 // server stand-in.
-using System;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -115,7 +113,7 @@ public class HireTests
             Assert.True(d.gm.loadingBar.gameObject.activeSelf);
             Assert.StartsWith("진입중", d.gm.loadingBar.txt.text);
             // bob, in the same tower, is told about alice.
-            Assert.Contains("\"userId\":\"alice\"", bob.Received());
+            Assert.True(d.Until(() => bob.Received().Contains("\"userId\":\"alice\""), 50), "bob was not told");
 
             Assert.True(d.Until(() => d.gm.loadingBar.txt.text.StartsWith("전투 준비중"), 200), "no walk-in");
             Assert.Equal(Tower.floor[0].sections[0].transform.position, figure.transform.position);

@@ -179,8 +179,11 @@ public class InventoryTests
             d.Run("click localInventoryButton");
             Assert.Equal(new[] { 6, 9, 0 }, Shown(d.scene.inv.localInventorySpace).Take(3));
             d.Run("click localInventorySpace0");
+            Assert.True(d.Show().Contains("[equipButton]"), "DBG1 " + d.Show());
             d.Run("click equipButton");
+            System.Console.WriteLine("DBG2 " + string.Join(",", Shown(d.scene.inv.localInventorySpace)) + " " + d.gm.loading);
             d.Run("click localInventorySpace0");
+            System.Console.WriteLine("DBG3 " + d.Show());
             d.Run("click equipButton");
             d.Frame();
             Assert.Equal(new[] { 6 }, Shown(d.scene.eq.localOrbBag));

@@ -4,7 +4,6 @@
 // are shared, so it joins the tower on the socket and posts gameStart/battleEnd/playerDie as the
 // game does.
 using System;
-using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Net;
@@ -12,7 +11,6 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -157,7 +155,7 @@ public class TowerTests
             Assert.Same(d.gm.map.transform, body.transform.parent);
             Assert.True(d.Until(() => body == null, 200), "the body stayed");
             Assert.NotNull(Figure(d, "carol"));
-            Assert.Contains("\"style\":\"playerDie\"", bob.Received());
+            Assert.True(d.Until(() => bob.Received().Contains("\"style\":\"playerDie\""), 50), "bob was not told");
         }
     }
 
@@ -235,6 +233,7 @@ public sealed class RawPlayer : IDisposable
             return Encoding.UTF8.GetString(web.UploadValues("http://127.0.0.1:8012/_Dungeon/" + endpoint + ".php", form));
     }
 
+    /// <summary>What the relay has sent so far (after a short wait for what is on its way).</summary>
     public string Received()
     {
         Thread.Sleep(100);

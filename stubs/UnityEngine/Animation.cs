@@ -24,12 +24,16 @@ namespace UnityEngine
     public class RuntimeAnimatorController : Object
     {
         public AnimationClip[] animationClips;
+        /// <summary>Stand-in only: the state a bool state leads to when its parameter is set false (Unity: the
+        /// controller's transition out of it on that condition); a state not listed leads to no clip.</summary>
+        public Dictionary<string, string> exits = new Dictionary<string, string>();
         public RuntimeAnimatorController(params AnimationClip[] animationClips) { this.animationClips = animationClips; }
     }
 
     /// <summary>
     /// A state machine reduced to its clips: Play(state) and SetBool(name, true) (ignored while inactive, as in Unity) start the clip of that
-    /// name (states without a clip are only recorded). While the Animator is active and enabled the clip
+    /// name (states without a clip are only recorded); SetBool(name, false) in that state enters the
+    /// controller's exit for it (RuntimeAnimatorController.exits) or none. While the Animator is active and enabled the clip
     /// advances by deltaTime * speed, and every event crossed calls the method named functionName on
     /// the object's MonoBehaviours (with stringParameter when the method takes one string). A clip that
     /// does not loop stops at its end, firing any events left (also those set past its length); a
@@ -62,7 +66,12 @@ namespace UnityEngine
             bool old = GetBool(name);
             bools[name] = value;
             if (value && (!old || state != name)) Enter(name);
-            else if (!value && state == name) Enter(null);
+            else if (!value && state == name) Enter(Exit(name));
+        }
+        string Exit(string name)
+        {
+            string next;
+            return runtimeAnimatorController != null && runtimeAnimatorController.exits.TryGetValue(name, out next) ? next : null;
         }
         public bool GetBool(string name) { bool v; return bools.TryGetValue(name, out v) && v; }
         public void SetFloat(string name, float value) { if (isActiveAndEnabled) floats[name] = value; }

@@ -1,0 +1,204 @@
+// The battle (shared/jobs.md §9, issue 10) through the scene and the server stand-in: a whole
+// battle as the player plays it, then the rules it rests on, each on a battle entered the same way.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+[Collection("game")]
+public class BattleTests
+{
+    /// <summary>Logs in, selects Slime Tower, hires, goes in and asks for the battle
+    /// (checkStartButton -> BattleRequest); returns while the stage banner is up, the fighters
+    /// placed and no turn loop running yet. monsters: the server's kinds for section 1-1, one of them.</summary>
+    internal static BattleManager Enter(Driver d, string monsters = null)
+    {
+        if (monsters != null)
+            lock (d.server.State.Sync)
+            {
+                GameServer.SectionRow section = d.server.State.Towers[1].Section(1, 1);
+                section.monsters = monsters;
+                section.minCount = section.maxCount = 1;
+            }
+        d.Start();
+        TowerTests.LogIn(d, "alice");
+        TowerTests.PickTower(d, "selectMapButton", 0, 2);
+        d.Run("click challengeButton");
+        d.Run("click startButton");
+        d.Frame();
+        d.Run("click hireButton");
+        Assert.True(d.Until(() => SelectCharacterGotcha.envelopeOpen, 400), "no hire");
+        PointerInput.Click(d.gm.selectCharacterGotcha.paperList[0].selectButton.gameObject);
+        Assert.True(d.Until(() => d.gm.goButton.gameObject.activeInHierarchy, 100), "no go button");
+        d.Run("click goButton");
+        Assert.True(d.Until(() => d.gm.localInventory.activeSelf, 400), "no local bag");
+        d.Run("click checkStartButton");
+        Assert.True(d.Until(() => d.scene.bm.monsterObjects.Count > 0, 400), "no battle");
+        return d.scene.bm;
+    }
+
+    static bool Started(Driver d)
+    {
+        return d.Until(() => !BattleManager.isBattleEnd, 100);
+    }
+
+    [Fact]
+    public void ABattleRunsFromTheRequestToTheLastMonstersDeath()
+    {
+        using (Driver d = new Driver())
+        {
+            BattleManager bm = Enter(d);
+            string screen = d.Show();
+            Assert.Contains("textPanel: 1 - 1", screen);
+            Assert.Contains("monsterhpText: 50  /  50", screen);
+            Assert.Contains("PlayerCoinText: x 3", screen);
+            Assert.Same(bm.players, bm.playerST.transform.parent.parent);
+            Assert.All(bm.monsterObjects, m => Assert.Same(bm.monsters, m.transform.parent.parent));
+            Assert.All(bm.monsterObjects, m => Assert.Equal(StatData.Character.GreenSlime, m.data.character));
+
+            // The banner's clip closes it and starts the battle; the monsters bet and strike, the
+            // hero's coins grow while the player does not bet.
+            Assert.True(Started(d), "the banner did not start the battle");
+            Assert.False(d.gm.stageAlarm.gameObject.activeSelf);
+            Assert.True(d.Until(() => d.Show().Contains("PlayerCoinText: x 4"), 100), "no coin");
+            Assert.True(d.Until(() => bm.hpImage.fillAmount < 1, 1000), "the hero was never hit");
+
+            // A pull by hand: a coin for a queued skill and its ball, which leaves once used; then auto.
+            int coins = bm.playerST.coin;
+            d.Run("click gotchaClick");
+            Assert.Equal(coins - 1, bm.playerST.coin);
+            Assert.Single(bm.playerST.skillQue);
+            Assert.Equal(1, d.scene.gotcha.ballParent.childCount);
+            Assert.True(d.Until(() => d.scene.gotcha.ballParent.childCount == 0, 100), "the ball stayed");
+            d.Run("click gotchaAuto");
+            Assert.True(d.Until(() => bm.monsterhpImage.fillAmount < 1, 400), "no monster was hit");
+            Stats first = bm.monsterObjects[0];
+            Assert.True(d.Until(() => first.isDieAnimationEnd, 2000), "no monster died");
+            Assert.Equal(0, first.data.currentHP);
+
+            // All monsters dead: BattleClose(MONSTERDIE): the hero lives on with the gold, the
+            // monsters are gone, the rewards (or the bag for the next section) follow.
+            Assert.True(d.Until(() => bm.monsterObjects.Count == 0, 2000), "the battle did not end");
+            d.Frame();
+            Assert.Equal(0, bm.monsters.childCount);
+            Assert.Equal(Stats.Condition.Nomal, bm.playerST.condition);
+            Assert.InRange(bm.playerST.data.gold, 4, 12);
+            Assert.True(bm.rewardPanel.gameObject.activeSelf || d.gm.localInventory.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void DefenceTakesItsShareOfEachHitAndAGuardAbsorbsBeforeHp()
+    {
+        using (Driver d = new Driver())
+        {
+            BattleManager bm = Enter(d);
+            Stats hero = bm.playerST, slime = bm.monsterObjects[0];
+            hero.data.accuracy = 1;
+            slime.data.defValue = 4;
+            hero.Deal(slime, 10);
+            Assert.Equal(44, slime.data.currentHP);
+            hero.Deal(slime, 3);
+            Assert.Equal(43, slime.data.currentHP);
+            slime.GetBuff(Buff.BuffType.GUARD, "test", 0, 10);
+            hero.Deal(slime, 9);
+            Assert.Equal(43, slime.data.currentHP);
+            Assert.Equal(5, slime.myBuff[Buff.BuffType.GUARD].value);
+            hero.Deal(slime, 12);
+            Assert.Equal(40, slime.data.currentHP);
+            Assert.False(slime.myBuff.ContainsKey(Buff.BuffType.GUARD));
+            d.Frame();
+            Assert.Contains("monsterhpText: 50  /  40", d.Show());
+        }
+    }
+
+    [Fact]
+    public void AUnitRespawnsButTheHerosDeathLosesTheBattle()
+    {
+        using (Driver d = new Driver())
+        {
+            BattleManager bm = Enter(d, "13");
+            Assert.True(Started(d));
+            Stats slime = bm.monsterObjects.Single(m => m.parent == null), lump = slime.units[0];
+            Assert.Equal(3, bm.monsterObjects.Count);
+
+            // A lump killed while its slime lives: the battle goes on and it is back after unitRespawnTime.
+            lump.Damaged(1000, bm.playerST);
+            Assert.True(d.Until(() => lump.isDieAnimationEnd, 20));
+            Assert.False(BattleManager.isBattleEnd);
+            Assert.True(d.Until(() => lump.condition == Stats.Condition.Nomal, 100), "the lump did not respawn");
+            Assert.Equal(lump.GetHP(), lump.data.currentHP);
+
+            bm.playerST.Damaged(10000, slime);
+            Assert.True(d.Until(() => d.gm.battleResultPanel.activeSelf, 40), "no result");
+            Assert.True(BattleManager.isBattleEnd);
+            Assert.Contains("lastFloor: 1 층 1 구간", d.Show());
+            Assert.Contains("deadReason: PurpleSlime", d.Show());
+            Assert.False(d.gm.battleCanvas.activeSelf);
+            d.Frame();
+            Assert.Equal(0, bm.monsters.childCount + bm.players.childCount);
+            Assert.True(d.Until(() => { lock (d.server.State.Sync) return !d.server.State.Positions.ContainsKey("alice"); }, 100));
+        }
+    }
+
+    [Fact]
+    public void CoinsComeEveryThreeOverAttackSpeedSecondsUpToMaxCoin()
+    {
+        using (Driver d = new Driver())
+        {
+            BattleManager bm = Enter(d);
+            Stats hero = bm.playerST;
+            hero.data.attSpeed = 1.5f;
+            foreach (Stats monster in bm.monsterObjects) monster.GetBuff(Buff.BuffType.STUN, "test", 100);
+            Assert.True(Started(d));
+            int frames = 0;
+            for (; hero.coin == 3 && frames < 100; frames++) d.Frame();
+            Assert.InRange(frames, 39, 42);
+            Assert.True(d.Until(() => hero.coin == 5, 42));
+            d.Until(() => false, 100);
+            Assert.Equal(5, hero.coin);
+            Assert.Contains("PlayerCoinText: x 5", d.Show());
+            // The stunned monsters bet their 3 at once and earn none while their animators stand still.
+            Assert.Equal(0, bm.monsterObjects[0].coin);
+        }
+    }
+
+    [Fact]
+    public void AnAttackCardDraggedOntoAMonsterStrikesIt()
+    {
+        using (Driver d = new Driver())
+        {
+            BattleManager bm = Enter(d);
+            Stats slime = bm.monsterObjects[0];
+            bm.playerST.data.accuracy = 1;
+            bm.GetCard(Card.CardType.ATTACKCARD, bm.playerST);
+            d.Frame();
+            Assert.Contains("cardName: 일격", d.Show());
+            PointerInput.Drag(bm.cardDeck.Deck.Single().gameObject, slime.gameObject);
+            Assert.Empty(bm.cardAim);
+            Assert.True(d.Until(() => slime.data.currentHP < 50, 40), "the card did not strike");
+            Assert.Equal(50 - bm.playerST.data.attValue, slime.data.currentHP);
+            Assert.Empty(bm.cardDeck.Deck);
+        }
+    }
+
+    [Fact]
+    public void AStunHoldsItsFighterForItsTimeThenGoes()
+    {
+        using (Driver d = new Driver())
+        {
+            BattleManager bm = Enter(d);
+            Stats slime = bm.monsterObjects[0];
+            slime.GetBuff(Buff.BuffType.STUN, "test", 2);
+            d.Frame();
+            Assert.Equal(0, slime.animator.speed);
+            Assert.Equal(1, slime.buffUI.transform.childCount);
+            d.Until(() => false, 37);
+            Assert.True(slime.myBuff.ContainsKey(Buff.BuffType.STUN));
+            d.Until(() => false, 3);
+            Assert.False(slime.myBuff.ContainsKey(Buff.BuffType.STUN));
+            Assert.Equal(0, slime.buffUI.transform.childCount);
+            Assert.Equal(slime.GetAttackSpeed(), slime.animator.speed);
+        }
+    }
+}
