@@ -43,7 +43,8 @@ public partial class Scene
         selection.selectionTimer.gameObject.SetActive(false);
         selection.gameObject.SetActive(false);
 
-        // The result panel: its Image is the backdrop; the texts are filled at the end (toFill).
+        // The result panel: its Image is the backdrop; the texts are filled at the end (toFill). Its
+        // clips need no events: BattleResult ends its close itself after the fade (CloseResultEnd).
         gm.battleResultPanel = Make("battleResultPanel", at, typeof(Image));
         BattleResult result = gm.battleResult = Make<BattleResult>("battleResult", gm.battleResultPanel.transform);
         result.bg = gm.battleResultPanel.GetComponent<Image>();

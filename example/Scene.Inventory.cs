@@ -62,21 +62,17 @@ public partial class Scene
         // The bag carried in a run and what is kept or lost after it.
         gm.localInventory = Panel("localInventory", at);
         inv.localInventorySpace = Slots("localInventorySpace", gm.localInventory.transform, 6, InventoryBag.BagType.LOCAL);
-        Bind(Make("localInventoryButton", at, typeof(Image)), gm.OpenLocalInventory);
-        if (inv.resultInventorySpace == null)
-            inv.resultInventorySpace = Slots("resultInventorySpace", Make("resultInventory", at).transform, 12, InventoryBag.BagType.BATTLEEND);
-        if (inv.closePrefab == null)
-        {
-            inv.closePrefab = Prefab<Image>("closePrefab").gameObject;
-            Make("x", inv.closePrefab.transform, typeof(Image));
-        }
+        Bind(Make("localInventoryButton", (battleInterface ?? root).transform, typeof(Image)), gm.OpenLocalInventory); // the run's bag button
+        inv.resultInventorySpace = Slots("resultInventorySpace", Make("resultInventory", at).transform, 12, InventoryBag.BagType.BATTLEEND);
+        inv.closePrefab = Prefab<Image>("closePrefab").gameObject; // covers a lost item on the result bag
+        Make("x", inv.closePrefab.transform, typeof(Image));
 
         // Equipment: the orb and five character items, as on the server and for the run.
         gm.equipment = Panel("equipment", at);
         eq.orbBag = Slots("orbBag", gm.equipment.transform, 1, InventoryBag.BagType.NORMAL);
         eq.characterBag = Slots("characterBag", gm.equipment.transform, 5, InventoryBag.BagType.NORMAL);
         Bind(Make("equipmentCloseButton", gm.equipment.transform, typeof(Image)), gm.CloseEquipment);
-        Bind(Make("equipmentButton", at, typeof(Image)), gm.OpenEquipment);
+        Bind(Make("equipmentButton", (gm.mainMenu ?? root).transform, typeof(Image)), gm.OpenEquipment);
         gm.localEquipment = Panel("localEquipment", at);
         eq.localOrbBag = Slots("localOrbBag", gm.localEquipment.transform, 1, InventoryBag.BagType.LOCAL);
         eq.localCharacterBag = Slots("localCharacterBag", gm.localEquipment.transform, 5, InventoryBag.BagType.LOCAL);
@@ -161,6 +157,9 @@ public partial class Scene
         orb.actionCount = type == Item.ItemType.TRIPLEORB ? 4 : 2;
         orb.data = new StatData { characterName = itemTable[type].itemName, level = 1, maxHP = 1, currentHP = 1, attValue = 10, accuracy = 1 };
         orb.target = new List<Stats>();
+        orb.CountImagePerent = Make("CountImagePerent", orb.transform).transform; // the ring of hit-count pips
+        orb.CountPrefab = Make("CountPrefab", prefabs.transform, typeof(Image));
+        orb.TimerImage = Make<Image>("TimerImage", orb.transform);
         orb.mySkill = new[] { BattleSkill(itemTable[type].itemName, blue ? "Guard" : winter ? "WinterOn" : "Attack", Skill.SkillOrNormal.SKILL,
             Skill.AttackType.RANGE, blue ? Skill.SkillTarget.Parent : Skill.SkillTarget.Enemy, "",
             BattleCasting(blue ? Skill.SkillType.SKILL : Skill.SkillType.ATTACK, Skill.SkillValueType.MULTI, blue ? 0 : 1, !blue,

@@ -35,5 +35,7 @@ public partial class Scene
         }
         gm.fireWork.GetComponent<ParticleSystem>().loop = true;
         gm.fireWork.AddComponent<CFX_AutoStopLoopedEffect>();
+        // Every button of the scene clicks (MapAudio's UI sound).
+        foreach (Button button in root.GetComponentsInChildren<Button>(true)) button.onClick.AddListener(mapAudio.ButtonTouch);
     }
 }

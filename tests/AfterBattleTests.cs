@@ -159,13 +159,10 @@ public class AfterBattleTests
             Assert.Contains("lastFloor: 1 층 4 구간", screen);
             Assert.Contains("deadReason: 집으로 돌아감", screen);
             Assert.True(d.Until(() => d.gm.playerStats == null && d.Show().Contains("goldText: x " + (gold + runGold))), "the run did not end");
-            lock (d.server.State.Sync)
-            {
-                GameServer.Account alice = d.server.State.Users["alice"];
-                Assert.Equal(new[] { 0, 0, 0, 0, 0, 0 }, Enumerable.Range(0, 6).Select(alice.Equip.GetSlot).ToArray());
-                Assert.False(d.server.State.Positions.ContainsKey("alice"));
-                Assert.Equal(gold + runGold, alice.gold);
-            }
+            GameServer.Account alice = d.server.State.Users["alice"];
+            Assert.True(d.Until(() => { lock (d.server.State.Sync) return Enumerable.Range(0, 6).All(n => alice.Equip.GetSlot(n) == 0); }), "the equipment stayed");
+            lock (d.server.State.Sync) Assert.False(d.server.State.Positions.ContainsKey("alice"));
+            Assert.Equal(gold + runGold, ServerGold(d));
             lock (requests) Assert.Single(requests.ToString().Split('\n').Where(l => l.Contains("playerDie.php")));
             // The kept armour is in the result bag.
             Assert.Contains(Item.ItemType.WOODARMOR, d.scene.inv.resultInventory.Select(i => i.item));
@@ -234,7 +231,7 @@ public class AfterBattleTests
             Assert.Contains("deadReason: 자살", screen);
             Assert.Equal(new[] { 1, 2, 8, 9 }, d.scene.inv.resultInventorySpace.Where(s => s.obj != null).Select(s => (int)s.obj.GetComponent<Item>().data.item).OrderBy(i => i).ToArray());
             Assert.Empty(d.scene.inv.localInventory);
-            lock (d.server.State.Sync) Assert.False(d.server.State.Positions.ContainsKey("alice"));
+            Assert.True(d.Until(() => { lock (d.server.State.Sync) return !d.server.State.Positions.ContainsKey("alice"); }), "the run did not end");
 
             Assert.True(d.Until(() => d.gm.battleResult.adButton.gameObject.activeSelf && d.gm.battleResult.deadStamp.gameObject.activeSelf), "no ad offer");
             d.Run("click adButton");
@@ -245,7 +242,7 @@ public class AfterBattleTests
 
             d.Run("click closeResultButton");
             Assert.True(d.Until(() => !d.gm.battleResultPanel.activeSelf && d.gm.battleInventory.activeSelf), "no bag editor");
-            lock (d.server.State.Sync) Assert.Equal(kept, d.server.State.Users["alice"].BattleBag.OrderBy(i => i).ToArray());
+            Assert.True(d.Until(() => { lock (d.server.State.Sync) return d.server.State.Users["alice"].BattleBag.OrderBy(i => i).SequenceEqual(kept); }), "the bag was not sent back");
             Assert.True(d.Until(() => d.scene.inv.battleInventory.Count == 2));
             Assert.Equal(kept, d.scene.inv.battleInventory.Select(i => (int)i.item).OrderBy(i => i).ToArray());
             Assert.True(d.gm.startButton.GetComponent<UnityEngine.UI.Button>().interactable);

@@ -168,7 +168,7 @@ public class BattleTests
     {
         using (Driver d = new Driver())
         {
-            BattleManager bm = Enter(d);
+            BattleManager bm = Enter(d, "0");
             Stats slime = bm.monsterObjects[0];
             bm.playerST.data.accuracy = 1;
             bm.GetCard(Card.CardType.ATTACKCARD, bm.playerST);

@@ -118,16 +118,16 @@ public class EventTests
             float hp = hero.data.currentHP;
             SendEvent(bob, "1-1", "STEAL", 0, GameManager.EventSend.SendAttack, "alice", 15);
             Assert.True(d.Until(() => d.gm.map.GetComponentsInChildren<MapEffect>().Length > 0), "no flight");
-            Assert.True(d.Until(() => hero.data.currentHP <= hp - 15), "nothing was stolen");
-            Assert.True(hero.myBuff.ContainsKey(Buff.BuffType.STEAL));
+            Assert.True(d.Until(() => hero.myBuff.ContainsKey(Buff.BuffType.STEAL)), "nothing was stolen");
+            Assert.True(hero.data.currentHP <= hp - 15);
             Assert.True(d.Until(() => bob.Received().Contains("\"state\":\"HEAL\",\"isNeedDB\":0,\"send\":1,\"userId\":\"alice\"")), "no heal for bob");
             Assert.Contains("\"targetId\":\"bob\",\"value\":15", bob.Received());
 
             // An explosion on my section: 80 damage and a burn to each of my fighters.
             hp = hero.data.currentHP;
             SendEvent(bob, "1-1", "EXPLOSION", 1, GameManager.EventSend.Immediately);
-            Assert.True(d.Until(() => hero.data.currentHP < hp), "no explosion");
-            Assert.True(hero.myBuff.ContainsKey(Buff.BuffType.FIRE));
+            Assert.True(d.Until(() => hero.myBuff.ContainsKey(Buff.BuffType.FIRE)), "no explosion");
+            Assert.True(hero.data.currentHP < hp);
             Assert.True(At(1, 1).explosion.GetComponent<ParticleSystem>().IsAlive(false));
         }
     }

@@ -58,6 +58,11 @@ public class InventoryTests
             Assert.Equal(new[] { 0, 0, 0, 0, 0, 0 }, Shown(d.scene.eq.orbBag.Concat(d.scene.eq.characterBag).ToArray()));
             d.Run("click inventoryCloseButton");
             Assert.False(d.gm.inventory.activeSelf || d.gm.equipment.activeSelf);
+            d.Run("click equipmentButton");
+            Assert.True(d.Until(() => d.gm.equipment.activeSelf && !d.gm.loadingPanel.activeSelf), "no equipment");
+            Assert.Equal(new[] { 1, 1, 6, 9 }, Filled(d.scene.inv.inventorySpace));
+            d.Run("click equipmentCloseButton");
+            Assert.False(d.gm.inventory.activeSelf || d.gm.equipment.activeSelf);
         }
     }
 
@@ -175,15 +180,13 @@ public class InventoryTests
             d.Run("click inventoryCloseButton");
             d.Run("click editButton");
             Assert.True(d.Until(() => d.scene.inv.localInventory.Count == 2 && !d.gm.loadingPanel.activeSelf), "no battle bag");
+            d.Frame();
             d.Run("click inventoryCloseButton");
-            d.Run("click localInventoryButton");
+            d.gm.OpenLocalInventory(); // what the battle interface's localInventoryButton does in a run
             Assert.Equal(new[] { 6, 9, 0 }, Shown(d.scene.inv.localInventorySpace).Take(3));
             d.Run("click localInventorySpace0");
-            Assert.True(d.Show().Contains("[equipButton]"), "DBG1 " + d.Show());
             d.Run("click equipButton");
-            System.Console.WriteLine("DBG2 " + string.Join(",", Shown(d.scene.inv.localInventorySpace)) + " " + d.gm.loading);
             d.Run("click localInventorySpace0");
-            System.Console.WriteLine("DBG3 " + d.Show());
             d.Run("click equipButton");
             d.Frame();
             Assert.Equal(new[] { 6 }, Shown(d.scene.eq.localOrbBag));
@@ -195,6 +198,36 @@ public class InventoryTests
             Assert.Equal(new[] { 0 }, Shown(d.scene.eq.localOrbBag));
             Assert.Equal(new[] { 6 }, Filled(d.scene.inv.localInventorySpace));
             Assert.Equal("1,1,6,9 | 6,9 | 0:0,0,0,0,0", Server(d));
+        }
+    }
+
+    [Fact]
+    public void InABattleAPotionHealsTheHeroAndEquippedItemsJoinHim()
+    {
+        using (Driver d = new Driver())
+        {
+            BattleManager bm = BattleTests.Enter(d);
+            foreach (Item.ItemType type in new[] { Item.ItemType.HPPORTION, Item.ItemType.BLUEORB, Item.ItemType.WOODARMOR })
+                d.gm.GetItem(ItemManager.itemList[type].GetComponent<Item>()); // as a reward box hands them over
+            Stats hero = bm.playerST;
+            Assert.True(d.Until(() => hero.data.currentHP <= hero.GetHP() - 30, 2000), "the hero was never hit");
+            // Enter taps goButton as soon as it shows, before the battle-bag editor's reply: close it.
+            if (d.scene.inv.editInventory) d.Run("click inventoryCloseButton");
+            d.gm.OpenLocalInventory(); // the battle interface's localInventoryButton
+            Assert.Equal(new[] { 1, 6, 9 }, Shown(d.scene.inv.localInventorySpace).Take(3));
+            float hp = hero.data.currentHP;
+            d.Run("click localInventorySpace0");
+            d.Run("click useButton");
+            Assert.Equal(hp + 30, hero.data.currentHP);
+            d.Run("click localInventorySpace0");
+            d.Run("click equipButton");
+            d.Run("click localInventorySpace0");
+            d.Run("click equipButton");
+            Assert.Equal(new[] { 0, 0, 0 }, Shown(d.scene.inv.localInventorySpace).Take(3));
+            Assert.True(hero.myBuff.ContainsKey(Buff.BuffType._ARMOR));
+            Orb orb = hero.playerOrb.GetComponentInChildren<Orb>();
+            Assert.Same(hero, orb.parent);
+            Assert.True(d.Until(() => hero.myBuff.ContainsKey(Buff.BuffType.GUARD) && hero.myBuff[Buff.BuffType.GUARD].caster == "푸른 오브", 400), "the orb never guarded");
         }
     }
 }

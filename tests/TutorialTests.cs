@@ -78,6 +78,8 @@ public class TutorialTests
             d.Run("click hireButton");
             Step(d, "이력서가 들어왔습니다.");
             lock (d.server.State.Sync) Assert.Equal(1000, d.server.State.Users["newbie"].gold);
+            // A slow reader: the envelope is open before the next step.
+            Assert.True(d.Until(() => SelectCharacterGotcha.envelopeOpen, 200), "the envelope did not open");
             Next(d);
             Step(d, "이력서가 2장 이상일 경우에는");
             Next(d);
@@ -159,7 +161,9 @@ public class TutorialTests
             Assert.True(d.Until(() => Tower.floor[0].sections.All(s => s.data.state.Contains("FIRE")), 200), "the floor is not on fire");
             PlayCard(d, Tower.floor[0].sections[1].gameObject);
             Step(d, "아주 잘 하셨어요!");
-            Assert.True(d.Until(() => Tower.floor[0].sections[1].data.state.Contains("FROZEN"), 200), "the section did not freeze");
+            // Frost on a burning section puts the fire out.
+            Assert.True(d.Until(() => Tower.floor[0].sections[1].data.state == "NORMAL", 200), "the fire did not go out");
+            Assert.Contains("FIRE", Tower.floor[0].sections[0].data.state);
             Next(d);
             Step(d, "마지막으로 탑 안에 있는 다른 유저들에게");
             d.Run("click section4");

@@ -296,13 +296,22 @@ namespace GameServer
             List<string> players = new List<string> { userId };
             players.AddRange(S.Positions.Values.Where(p => p.towerId == towerId).Select(p => p.userId));
             players.AddRange(server.Relay.UsersOf(towerId));
-            return Json(players.Distinct().Select(id =>
+            List<GameRow> rows = players.Distinct().Select(id =>
             {
                 Position p;
                 GameRow row = S.Positions.TryGetValue(id, out p) && p.towerId == towerId ? Row(p) : new GameRow { userId = id, towerId = towerId };
                 row.targetId = userId;
                 return row;
-            }));
+            }).ToList();
+            // The other players still in the cleared tower are sent home: their runs end.
+            foreach (Position other in S.Positions.Values.Where(p => p.towerId == towerId && p.userId != userId).ToList())
+            {
+                S.Positions.Remove(other.userId);
+                GameRow die = Row(other);
+                die.style = "playerDie";
+                server.Relay.Send(towerId, new List<GameRow> { die });
+            }
+            return Json(rows);
         }
 
         /// <summary>floorInfo "f-s,f-s", event "NAME-NAME" (one a section). One row a section;
