@@ -95,11 +95,13 @@ public class BattleTests
             BattleManager bm = Enter(d);
             Stats hero = bm.playerST, slime = bm.monsterObjects[0];
             hero.data.accuracy = 1;
+            // Defence 4: a 10 takes 6, a 3 still takes 1.
             slime.data.defValue = 4;
             hero.Deal(slime, 10);
             Assert.Equal(44, slime.data.currentHP);
             hero.Deal(slime, 3);
             Assert.Equal(43, slime.data.currentHP);
+            // A guard of 10 takes the 5 left of a 9; then 5 of the 8 left of a 12, and is gone.
             slime.GetBuff(Buff.BuffType.GUARD, "test", 0, 10);
             hero.Deal(slime, 9);
             Assert.Equal(43, slime.data.currentHP);

@@ -161,6 +161,24 @@ public class ScreenTests
                 d.server.Stop();
                 Assert.True(d.Until(() => loaded != null, 1200), "no reload");
                 Assert.Equal("logo", loaded);
+
+                // The host loads the game's scene anew (the game's statics stay, as in Unity); the
+                // game boots, logs in and hires again.
+                PlayerLoop.Clear();
+                d.scene = Scene.Build();
+                d.server.Start(8012, 9000);
+                d.Frame();
+                Assert.True(d.Until(() => !d.gm.loadingPanel.activeSelf), "no boot after the reload");
+                d.Run("type inputID alice");
+                d.Run("type inputPass pw");
+                d.Run("click loginButton");
+                Assert.True(d.Until(() => d.gm.mainMenu.activeSelf && !d.gm.loadingPanel.activeSelf), "no main menu after the reload");
+                PickTower(d);
+                d.Run("click challengeButton");
+                d.Run("click startButton");
+                d.Run("click hireButton");
+                Assert.True(d.Until(() => SelectCharacterGotcha.envelopeOpen, 400), "no hire after the reload");
+                Assert.All(d.gm.selectCharacterGotcha.paperList, p => Assert.NotNull(p.thisStatus.playerPrefab.GetComponentInChildren<Stats>()));
             }
         }
         finally
