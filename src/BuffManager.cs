@@ -12,16 +12,16 @@ public class BuffManager : MonoBehaviour {
         BuffManager.instance = this;
 
 
-        // Every prefab in this folder must carry a Buff component; Add throws if two prefabs share
-        // a type.
+        // Every prefab in this folder must carry a Buff component; a later prefab of the same type
+        // replaces an earlier one.
         Object[] buffs = Resources.LoadAll("Buff/Prefabs");
 
     
         foreach (GameObject o in buffs)
         {
-            // The static map is never cleared, so running Start a second time throws on duplicate
-            // keys.
-            buffList.Add(o.GetComponent<Buff>().type, o);
+            // The static map outlives the scene: a reloaded scene's Start replaces the entries with
+            // its own prefabs instead of throwing on duplicate keys.
+            buffList[o.GetComponent<Buff>().type] = o;
         }
 
 

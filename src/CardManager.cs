@@ -12,9 +12,9 @@ public class CardManager : MonoBehaviour
         var obj = Resources.LoadAll("Card/Prefabs");
         foreach (GameObject item in obj)
         {
-            // Dictionary.Add throws if two prefabs have the same CardType. A second Start run also
-            // throws, because the map is never cleared.
-            cardList.Add(item.GetComponent<Card>().type, item);
+            // A later prefab of the same CardType replaces the earlier one, so a reloaded scene's
+            // Start refills the static map with its own prefabs.
+            cardList[item.GetComponent<Card>().type] = item;
         }
     }
 }

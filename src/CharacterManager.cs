@@ -55,8 +55,8 @@ public class CharacterManager : MonoBehaviour
         public float percent;
     }
     /// <summary>
-    /// These tables are static and are filled with Add in Start; a second Start, or a duplicate key
-    /// in the arrays, throws.
+    /// These tables are static and are filled in Start; a second Start (a reloaded scene) or a
+    /// duplicate key in the arrays replaces the entry.
     /// </summary>
     public static Dictionary<StatData.Character, CharacterStatus> characterList = new Dictionary<StatData.Character, CharacterStatus>();
     public static Dictionary<PayType, PayStatus> payList = new Dictionary<PayType, PayStatus>();
@@ -69,11 +69,11 @@ public class CharacterManager : MonoBehaviour
         instance = this;
         foreach (var x in status)
         {
-            characterList.Add(x.character,x);
+            characterList[x.character] = x; // a reloaded scene replaces its entries
         }
         foreach(var a in payStatus)
         {
-            payList.Add(a.type,a);
+            payList[a.type] = a;
         }
     }
     /// <summary>

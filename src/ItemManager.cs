@@ -11,7 +11,7 @@ public class ItemManager : MonoBehaviour
 {
     public static ItemManager instance = null;
     /// <summary>
-    /// These maps are static and never cleared, so a second Start throws on a duplicate key.
+    /// These maps are static; Start clears and refills them, so a reloaded scene uses its own prefabs.
     /// </summary>
     public static Dictionary<Item.ItemType, GameObject> itemList = new Dictionary<Item.ItemType, GameObject>();
     public static Dictionary<Item.Epic, List<Item.ItemType>> epicList = new Dictionary<Item.Epic, List<Item.ItemType>>();
@@ -33,6 +33,10 @@ public class ItemManager : MonoBehaviour
     {
         instance = this;
         var obj = Resources.LoadAll("Items/Prefabs");
+        // The static tables outlive the scene; a reloaded scene's Start fills them afresh.
+        itemList.Clear();
+        epicList.Clear();
+        gradeChance.Clear();
         foreach (GameObject item in obj)
         {
             var it = item.GetComponent<Item>();

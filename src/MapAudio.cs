@@ -11,7 +11,7 @@ public class MapAudio : MonoBehaviour
         public AudioClip clip;
     }
     /// <summary>
-    /// Static, so it outlives this object; adding the same Sound key twice throws in Start.
+    /// Static, so it outlives this object; a second Start (a reloaded scene) replaces the clips.
     /// </summary>
     public static Dictionary<Sound, AudioClip> soundDic = new Dictionary<Sound, AudioClip>();
     public enum Sound
@@ -47,7 +47,7 @@ public class MapAudio : MonoBehaviour
         instance = this;
         foreach (SoundStruct i in soundStruct)
         {
-            soundDic.Add(i.sound, i.clip);
+            soundDic[i.sound] = i.clip; // a reloaded scene replaces its clips
         }
     }
 

@@ -12,9 +12,9 @@ public class MonsterManager : MonoBehaviour
         var obj = Resources.LoadAll("Monster/Prefabs");
         foreach (GameObject item in obj)
         {
-            // Keyed by the character of the Stats found in the prefab's children. Duplicates
-            // throw.
-            monsterList.Add(item.GetComponentInChildren<Stats>().data.character, item);
+            // Keyed by the character of the Stats found in the prefab's children; a reloaded
+            // scene's Start replaces the entries.
+            monsterList[item.GetComponentInChildren<Stats>().data.character] = item;
         }
     }
     /// <summary>

@@ -4,6 +4,7 @@ using System;
 using System.Linq;
 using GameServer;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -178,7 +179,13 @@ public class ScreenTests
                 d.Run("click startButton");
                 d.Run("click hireButton");
                 Assert.True(d.Until(() => SelectCharacterGotcha.envelopeOpen, 400), "no hire after the reload");
-                Assert.All(d.gm.selectCharacterGotcha.paperList, p => Assert.NotNull(p.thisStatus.playerPrefab.GetComponentInChildren<Stats>()));
+                PointerInput.Click(d.gm.selectCharacterGotcha.paperList[0].selectButton.gameObject);
+                Assert.True(d.Until(() => d.gm.goButton.gameObject.activeInHierarchy, 100), "no go button after the reload");
+                d.Run("click goButton");
+                Assert.True(d.Until(() => d.scene.inv.checkStartButton.gameObject.activeInHierarchy, 400), "no walk-in after the reload");
+                d.Run("click checkStartButton");
+                Assert.True(d.Until(() => d.scene.bm.monsterObjects.Count > 0 && d.scene.bm.monsterObjects[0].data.currentHP < d.scene.bm.monsterObjects[0].data.maxHP
+                    || d.scene.bm.playerST != null && d.scene.bm.playerST.data.currentHP < d.scene.bm.playerST.data.maxHP, 1200), "no battle after the reload");
             }
         }
         finally
