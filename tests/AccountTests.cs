@@ -103,13 +103,13 @@ public class AccountTests
             d.Run("click closeAlertButton");
             d.Run("click rememberID");
             LogIn(d, "bob", "pw");
-            Assert.True(d.Until(() => d.gm.mainMenu.activeSelf && d.scene.inv.inventory.Count == 4));
+            Assert.True(d.Until(() => d.gm.mainMenu.activeSelf && d.scene.inv.inventory.Count == 5));
             string screen = d.Show();
             Assert.Contains("userIdText: bob", screen);
             Assert.Contains("goldText: x 1000", screen);
             Assert.Contains("locationText: 선택한 타워가 없습니다 , 0 - 0", screen);
             Assert.DoesNotContain("[loginButton]", screen);
-            Assert.Equal(new[] { 1, 1, 6, 9 }, d.scene.inv.inventory.Select(i => (int)i.item));
+            Assert.Equal(new[] { 5, 1, 1, 6, 9 }, d.scene.inv.inventory.Select(i => (int)i.item));
             GameObject[] fighters = MonsterManager.monsterList.Values.Concat(CharacterManager.characterList.Values.Select(c => c.playerPrefab)).ToArray();
             Assert.NotEmpty(fighters);
             foreach (StatData data in fighters.Select(f => f.GetComponentInChildren<Stats>().data))

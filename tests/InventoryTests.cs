@@ -36,7 +36,7 @@ public class InventoryTests
         {
             d.Start();
             TowerTests.LogIn(d, "dave");
-            Assert.True(d.Until(() => d.scene.inv.inventory.Count == 4 && d.scene.eq.characterList.Count == 5 && !d.gm.loading), "no session");
+            Assert.True(d.Until(() => d.scene.inv.inventory.Count == 5 && d.scene.eq.characterList.Count == 5 && !d.gm.loading), "no session");
             d.Run("click inventoryButton");
             Assert.True(d.Until(() => d.gm.inventory.activeSelf && !d.gm.loadingPanel.activeSelf), "no inventory");
             return d;
@@ -53,14 +53,14 @@ public class InventoryTests
     {
         using (Driver d = OpenInventory())
         {
-            Assert.Equal(new[] { 1, 1, 6, 9, 0 }, Shown(d.scene.inv.inventorySpace).Take(5));
+            Assert.Equal(new[] { 5, 1, 1, 6, 9 }, Shown(d.scene.inv.inventorySpace).Take(5));
             Assert.True(d.gm.equipment.activeSelf);
             Assert.Equal(new[] { 0, 0, 0, 0, 0, 0 }, Shown(d.scene.eq.orbBag.Concat(d.scene.eq.characterBag).ToArray()));
             d.Run("click inventoryCloseButton");
             Assert.False(d.gm.inventory.activeSelf || d.gm.equipment.activeSelf);
             d.Run("click equipmentButton");
             Assert.True(d.Until(() => d.gm.equipment.activeSelf && !d.gm.loadingPanel.activeSelf), "no equipment");
-            Assert.Equal(new[] { 1, 1, 6, 9 }, Filled(d.scene.inv.inventorySpace));
+            Assert.Equal(new[] { 1, 1, 5, 6, 9 }, Filled(d.scene.inv.inventorySpace));
             d.Run("click equipmentCloseButton");
             Assert.False(d.gm.inventory.activeSelf || d.gm.equipment.activeSelf);
         }
@@ -71,7 +71,7 @@ public class InventoryTests
     {
         using (Driver d = OpenInventory())
         {
-            d.Run("click inventorySpace0");
+            d.Run("click inventorySpace1");
             string screen = d.Show();
             Assert.Contains("itemName: 체력 물약", screen);
             Assert.Contains("description: 체력을 30 회복합니다.", screen);
@@ -81,7 +81,7 @@ public class InventoryTests
             d.Run("click closeButton");
             Assert.False(d.scene.inv.information.informationPanel.activeSelf);
 
-            d.Run("click inventorySpace2");
+            d.Run("click inventorySpace3");
             screen = d.Show();
             Assert.Contains("itemName: 푸른 오브", screen);
             Assert.Contains("description: 5초마다 주인에게 보호막을 씌웁니다.", screen);
@@ -98,10 +98,10 @@ public class InventoryTests
     {
         using (Driver d = OpenInventory())
         {
-            d.Run("click inventorySpace3");
+            d.Run("click inventorySpace4");
             d.Run("click dropButton");
-            Assert.True(d.Until(() => Server(d) == "1,1,6 |  | 0:0,0,0,0,0"), Server(d));
-            Assert.Equal(new[] { 1, 1, 6 }, Filled(d.scene.inv.inventorySpace));
+            Assert.True(d.Until(() => Server(d) == "1,1,5,6 |  | 0:0,0,0,0,0"), Server(d));
+            Assert.Equal(new[] { 1, 1, 5, 6 }, Filled(d.scene.inv.inventorySpace));
             Assert.False(d.scene.inv.information.informationPanel.activeSelf);
         }
     }
@@ -117,24 +117,24 @@ public class InventoryTests
             Assert.True(d.Until(() => d.gm.battleInventory.activeSelf && Filled(d.scene.inv.battleInventorySpace).Length == 4), "no editor");
             d.Frame();
             // Three items for two free slots: nothing moves.
-            foreach (string slot in new[] { "inventorySpace0", "inventorySpace2", "inventorySpace3" }) d.Run("click " + slot);
+            foreach (string slot in new[] { "inventorySpace1", "inventorySpace3", "inventorySpace4" }) d.Run("click " + slot);
             d.Run("click upButton");
             d.Until(() => false, 20);
-            Assert.Equal("1,1,6,9 | 2,2,2,2 | 0:0,0,0,0,0", Server(d));
+            Assert.Equal("1,1,5,6,9 | 2,2,2,2 | 0:0,0,0,0,0", Server(d));
             Assert.Empty(d.scene.inv.clickedItem);
             Assert.False(d.gm.loading);
             // Two fit.
-            d.Run("click inventorySpace2");
             d.Run("click inventorySpace3");
+            d.Run("click inventorySpace4");
             d.Run("click upButton");
-            Assert.True(d.Until(() => Filled(d.scene.inv.battleInventorySpace).Length == 6 && Filled(d.scene.inv.inventorySpace).Length == 2), Server(d));
-            Assert.Equal("1,1 | 2,2,2,2,6,9 | 0:0,0,0,0,0", Server(d));
+            Assert.True(d.Until(() => Filled(d.scene.inv.battleInventorySpace).Length == 6 && Filled(d.scene.inv.inventorySpace).Length == 3), Server(d));
+            Assert.Equal("1,1,5 | 2,2,2,2,6,9 | 0:0,0,0,0,0", Server(d));
             Assert.Equal(new[] { 2, 2, 2, 2, 6, 9 }, Filled(d.scene.inv.battleInventorySpace));
             // And one comes down again.
             d.Run("click battleInventorySpace0");
             d.Run("click downButton");
-            Assert.True(d.Until(() => Filled(d.scene.inv.inventorySpace).Length == 3 && Filled(d.scene.inv.battleInventorySpace).Length == 5), Server(d));
-            Assert.Equal("1,1,2 | 2,2,2,6,9 | 0:0,0,0,0,0", Server(d));
+            Assert.True(d.Until(() => Filled(d.scene.inv.inventorySpace).Length == 4 && Filled(d.scene.inv.battleInventorySpace).Length == 5), Server(d));
+            Assert.Equal("1,1,2,5 | 2,2,2,6,9 | 0:0,0,0,0,0", Server(d));
         }
     }
 
@@ -145,29 +145,29 @@ public class InventoryTests
         {
             EquipmentManager eq = d.scene.eq;
             // A stored potion has no use outside a run, and blocks nothing.
-            d.Run("click inventorySpace0");
+            d.Run("click inventorySpace1");
             d.Run("click useButton");
-            d.Run("click inventorySpace2");
-            d.Run("click equipButton");
-            Assert.True(d.Until(() => Shown(eq.orbBag)[0] == 6 && !d.gm.loading), Server(d));
-            Assert.Equal("1,1,9 |  | 6:0,0,0,0,0", Server(d));
             d.Run("click inventorySpace3");
             d.Run("click equipButton");
+            Assert.True(d.Until(() => Shown(eq.orbBag)[0] == 6 && !d.gm.loading), Server(d));
+            Assert.Equal("1,1,5,9 |  | 6:0,0,0,0,0", Server(d));
+            d.Run("click inventorySpace4");
+            d.Run("click equipButton");
             Assert.True(d.Until(() => Shown(eq.characterBag)[0] == 9 && !d.gm.loading), Server(d));
-            Assert.Equal("1,1 |  | 6:9,0,0,0,0", Server(d));
-            Assert.Equal(new[] { 1, 1 }, Filled(d.scene.inv.inventorySpace));
+            Assert.Equal("1,1,5 |  | 6:9,0,0,0,0", Server(d));
+            Assert.Equal(new[] { 1, 1, 5 }, Filled(d.scene.inv.inventorySpace));
 
             d.Run("click orbBag0");
             Assert.Contains("[unEquipButton]", d.Show());
             Assert.DoesNotContain("[dropButton]", d.Show());
             d.Run("click unEquipButton");
-            Assert.True(d.Until(() => Shown(eq.orbBag)[0] == 0 && Filled(d.scene.inv.inventorySpace).Length == 3 && !d.gm.loading), Server(d));
-            Assert.Equal("1,1,6 |  | 0:9,0,0,0,0", Server(d));
+            Assert.True(d.Until(() => Shown(eq.orbBag)[0] == 0 && Filled(d.scene.inv.inventorySpace).Length == 4 && !d.gm.loading), Server(d));
+            Assert.Equal("1,1,5,6 |  | 0:9,0,0,0,0", Server(d));
             d.Run("click characterBag0");
             d.Run("click unEquipButton");
-            Assert.True(d.Until(() => Shown(eq.characterBag)[0] == 0 && Filled(d.scene.inv.inventorySpace).Length == 4), Server(d));
-            Assert.Equal("1,1,6,9 |  | 0:0,0,0,0,0", Server(d));
-            Assert.Equal(new[] { 1, 1, 6, 9 }, Filled(d.scene.inv.inventorySpace));
+            Assert.True(d.Until(() => Shown(eq.characterBag)[0] == 0 && Filled(d.scene.inv.inventorySpace).Length == 5), Server(d));
+            Assert.Equal("1,1,5,6,9 |  | 0:0,0,0,0,0", Server(d));
+            Assert.Equal(new[] { 1, 1, 5, 6, 9 }, Filled(d.scene.inv.inventorySpace));
         }
     }
 
@@ -197,7 +197,7 @@ public class InventoryTests
             d.Frame();
             Assert.Equal(new[] { 0 }, Shown(d.scene.eq.localOrbBag));
             Assert.Equal(new[] { 6 }, Filled(d.scene.inv.localInventorySpace));
-            Assert.Equal("1,1,6,9 | 6,9 | 0:0,0,0,0,0", Server(d));
+            Assert.Equal("1,1,5,6,9 | 6,9 | 0:0,0,0,0,0", Server(d));
         }
     }
 

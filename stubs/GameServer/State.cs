@@ -170,7 +170,7 @@ namespace GameServer
         public int NewAccountGold = 1000;
         /// <summary>The server bag of a new account: two HP potions (USE), a blue orb (Orb) and a
         /// wooden armour (CHARACTER).</summary>
-        public List<int> NewAccountItems = new List<int> { 1, 1, 6, 9 };
+        public List<int> NewAccountItems = new List<int> { 5, 1, 1, 6, 9 };
 
         public State()
         {
