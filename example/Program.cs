@@ -29,9 +29,22 @@ public static class Program
 
         Scene scene = Scene.Build();
         Stopwatch clock = Stopwatch.StartNew();
-        double last = 0, waitUntil = 0;
+        // Commands are taken after the game's first second, as no player touches the screen sooner:
+        // the game's managers are made and started over its first frames.
+        double last = 0, waitUntil = 1;
         while (!quit)
         {
+            int sleep = (int)((last + 1.0 / 30 - clock.Elapsed.TotalSeconds) * 1000);
+            if (sleep > 0) Thread.Sleep(sleep);
+            double now = clock.Elapsed.TotalSeconds;
+            Commands.Frame((float)(now - last));
+            last = now;
+            if (reload)
+            {
+                reload = false;
+                PlayerLoop.Clear();
+                scene = Scene.Build();
+            }
             string command;
             while (!quit && clock.Elapsed.TotalSeconds >= waitUntil && commands.TryDequeue(out command))
             {
@@ -45,17 +58,6 @@ public static class Program
                 }
             }
             if (quit || (endOfInput && commands.IsEmpty && clock.Elapsed.TotalSeconds >= waitUntil)) break;
-            int sleep = (int)((last + 1.0 / 30 - clock.Elapsed.TotalSeconds) * 1000);
-            if (sleep > 0) Thread.Sleep(sleep);
-            double now = clock.Elapsed.TotalSeconds;
-            Commands.Frame((float)(now - last));
-            last = now;
-            if (reload)
-            {
-                reload = false;
-                PlayerLoop.Clear();
-                scene = Scene.Build();
-            }
         }
         PlayerLoop.Quit();
         PlayerLoop.Clear();

@@ -50,7 +50,8 @@ public partial class Scene
         // The storage bag (opened with inventoryButton) and the battle bag editor (editButton).
         gm.inventory = Panel("inventory", at);
         inv.inventorySpace = Slots("inventorySpace", gm.inventory.transform, 16, InventoryBag.BagType.NORMAL);
-        gm.inventoryCloseButton = Bind(Make("inventoryCloseButton", gm.inventory.transform, typeof(Image)), gm.CloseInventory).gameObject;
+        inv.closeServer = Bind(Make("inventoryCloseButton", gm.inventory.transform, typeof(Image)), gm.CloseInventory);
+        gm.inventoryCloseButton = inv.closeServer.gameObject;
         gm.battleInventory = Panel("battleInventory", at);
         inv.battleInventorySpace = Slots("battleInventorySpace", gm.battleInventory.transform, 6, InventoryBag.BagType.BATTLE);
         inv.upButton = Bind(Make("upButton", gm.battleInventory.transform, typeof(Image)), inv.InvenToBattle);
