@@ -41,16 +41,25 @@ public static class Commands
         }
     }
 
-    /// <summary>The first active object of that name, in hierarchy order.</summary>
+    /// <summary>The first active object of that name, in hierarchy order; of several, the first
+    /// whose button can be pressed, as a player taps the one that is enabled.</summary>
     public static GameObject Find(Scene scene, string name)
     {
+        GameObject found = null;
         foreach (GameObject go in Active(scene.root.transform))
-            if (go.name == name) return go;
-        throw new ArgumentException("no active object named " + name);
+        {
+            if (go.name != name) continue;
+            Button button = go.GetComponent<Button>();
+            if (button == null || button.interactable) return go;
+            if (found == null) found = go;
+        }
+        if (found == null) throw new ArgumentException("no active object named " + name);
+        return found;
     }
 
     /// <summary>What the screen shows: "name: text" for every active Text or InputField that is not
-    /// empty, "[name]" for every active Button ("[name -]" when it is not interactable).</summary>
+    /// empty, "[name]" for every active Button ("[name -]" when it is not interactable) and every
+    /// other object that takes touches (cards, fighters, sections, bag slots).</summary>
     public static string Show(Scene scene)
     {
         StringBuilder screen = new StringBuilder();
@@ -62,6 +71,7 @@ public static class Commands
             if (!string.IsNullOrEmpty(shown)) screen.AppendLine(go.name + ": " + shown.Replace("\n", " "));
             Button button = go.GetComponent<Button>();
             if (button != null) screen.AppendLine("[" + go.name + (button.interactable ? "]" : " -]"));
+            else if (go.GetComponent<IEventSystemHandler>() != null) screen.AppendLine("[" + go.name + "]");
         }
         return screen.ToString();
     }
