@@ -366,18 +366,4 @@ public partial class Scene
             field.SetValue(component, field.FieldType == typeof(GameObject) ? (object)Make(name, parent, typeof(Image)) : Make(name, parent, field.FieldType).GetComponent(field.FieldType));
         }
     }
-
-    /// <summary>What Unity's serializer gives a component: empty arrays and lists, "" for strings.</summary>
-    static T Serialized<T>(T component) where T : Component
-    {
-        foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-        {
-            Type type = field.FieldType;
-            if (field.GetValue(component) != null || field.IsInitOnly) continue;
-            if (type.IsArray) field.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
-            else if (type == typeof(string)) field.SetValue(component, "");
-            else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) field.SetValue(component, Activator.CreateInstance(type));
-        }
-        return component;
-    }
 }

@@ -77,11 +77,9 @@ public partial class Scene
         gm.localEquipment = Panel("localEquipment", at);
         eq.localOrbBag = Slots("localOrbBag", gm.localEquipment.transform, 1, InventoryBag.BagType.LOCAL);
         eq.localCharacterBag = Slots("localCharacterBag", gm.localEquipment.transform, 5, InventoryBag.BagType.LOCAL);
-        // Serialized fields Unity would never leave null.
+        // Serialized fields Unity would never leave null (Fill gives the lists).
         eq.orb = new ItemData(Item.ItemType.NONE);
         eq.localOrb = new ItemData(Item.ItemType.NONE);
-        eq.characterList = new List<ItemData>();
-        eq.localCharacterList = new List<ItemData>();
 
         // The item information panel and its buttons.
         InventoryInformation info = inv.information = Make<InventoryInformation>("information", at);

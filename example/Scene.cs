@@ -73,7 +73,8 @@ public partial class Scene
 
     /// <summary>Fills every plain UI field of the component that is still empty with a child
     /// named after the field: GameObject, Transform, RectTransform, Text, Image, Button,
-    /// InputField, Toggle, AudioSource. A GameObject field named "...Button" gets a Button.</summary>
+    /// InputField, Toggle, AudioSource. A GameObject field named "...Button" gets a Button. Empty
+    /// arrays, lists and strings are given as Unity's serializer gives them.</summary>
     public static T Fill<T>(T component) where T : Component
     {
         foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
@@ -94,6 +95,20 @@ public partial class Scene
                 field.SetValue(component, Make(field.Name, component.transform, type).GetComponent(type));
             else if (type == typeof(Button))
                 field.SetValue(component, Make(field.Name, component.transform, typeof(Image), typeof(Button)).GetComponent<Button>());
+        }
+        return Serialized(component);
+    }
+
+    /// <summary>What Unity's serializer gives a component: empty arrays and lists, "" for strings.</summary>
+    static T Serialized<T>(T component) where T : Component
+    {
+        foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+        {
+            Type type = field.FieldType;
+            if (field.GetValue(component) != null || field.IsInitOnly) continue;
+            if (type.IsArray) field.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
+            else if (type == typeof(string)) field.SetValue(component, "");
+            else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) field.SetValue(component, Activator.CreateInstance(type));
         }
         return component;
     }
