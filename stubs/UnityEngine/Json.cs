@@ -189,12 +189,8 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>
-        /// Reads an object matching keys to field names exactly (Newtonsoft would also match them
-        /// ignoring case). A value that does not fit its field leaves the field as it was, as in Unity.
-        /// Writing is left to Newtonsoft.
-        /// </summary>
-        private sealed class CaseSensitiveObjectConverter : JsonConverter
+        /// <summary>A converter that only reads; writing is left to Newtonsoft.</summary>
+        private abstract class ReadingConverter : JsonConverter
         {
             public override bool CanWrite { get { return false; } }
             public override bool CanConvert(Type objectType) { return true; }
@@ -203,7 +199,15 @@ namespace UnityEngine
             {
                 throw new NotSupportedException();
             }
+        }
 
+        /// <summary>
+        /// Reads an object matching keys to field names exactly (Newtonsoft would also match them
+        /// ignoring case). A value that does not fit its field leaves the field as it was, as in Unity.
+        /// Writing is left to Newtonsoft.
+        /// </summary>
+        private sealed class CaseSensitiveObjectConverter : ReadingConverter
+        {
             public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
             {
                 if (reader.TokenType == JsonToken.Null)
@@ -232,16 +236,8 @@ namespace UnityEngine
         }
 
         /// <summary>Numbers, enums and bools from a number, a quoted number, or a bool.</summary>
-        private sealed class LenientValueConverter : JsonConverter
+        private sealed class LenientValueConverter : ReadingConverter
         {
-            public override bool CanWrite { get { return false; } }
-            public override bool CanConvert(Type objectType) { return true; }
-
-            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
-            {
-                throw new NotSupportedException();
-            }
-
             public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
             {
                 object raw = reader.Value;
