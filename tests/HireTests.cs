@@ -17,7 +17,7 @@ public class HireTests
     static SelectCharacterGotcha OpenHire(Driver d, int gold)
     {
         d.Start();
-        TowerTests.LogIn(d, "alice", gold);
+        TowerTests.LogIn(d, "alice", a => a.gold = gold);
         TowerTests.PickTower(d, "selectMapButton", 0, 2);
         d.Run("click challengeButton");
         d.Run("click startButton");

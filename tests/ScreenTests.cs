@@ -12,21 +12,8 @@ using Xunit;
 [Collection("game")]
 public class ScreenTests
 {
-    /// <summary>Logs in a player whose tutorial is done; setup changes the account first.</summary>
-    static void LogIn(Driver d, string id, Action<Account> setup = null)
-    {
-        lock (d.server.State.Sync)
-        {
-            Account account = d.server.State.CreateAccount(id, "pw");
-            account.isNew = false;
-            if (setup != null) setup(account);
-        }
-        d.Run("type inputID " + id);
-        d.Run("type inputPass pw");
-        d.Run("click loginButton");
-        Assert.True(d.Until(() => d.gm.mainMenu.activeSelf && !d.gm.loadingPanel.activeSelf), "no main menu");
-    }
-
+    /// <summary>Picks the first tower; after a scene reload Tower.floor still holds the old
+    /// floors, so any count will do.</summary>
     static void PickTower(Driver d)
     {
         d.Run("click selectMapButton");
@@ -41,7 +28,7 @@ public class ScreenTests
         using (Driver d = new Driver())
         {
             d.Start();
-            LogIn(d, "alice");
+            TowerTests.LogIn(d, "alice");
             Tips tips = d.scene.tips;
             Vector2 rest = tips.tipPanel.anchoredPosition;
             tips.TipStart();
@@ -82,7 +69,7 @@ public class ScreenTests
             Assert.False(d.gm.alertPanel.activeSelf);
 
             // A full storage bag: taking off the equipped wooden armour cannot put it anywhere.
-            LogIn(d, "bob", a => { a.ServerBag = Enumerable.Repeat(1, 16).ToList(); a.Equip.character1 = (int)Item.ItemType.WOODARMOR; });
+            TowerTests.LogIn(d, "bob", a => { a.ServerBag = Enumerable.Repeat(1, 16).ToList(); a.Equip.character1 = (int)Item.ItemType.WOODARMOR; });
             d.Run("click inventoryButton");
             Assert.True(d.Until(() => d.gm.inventory.activeSelf && d.scene.eq.characterBag[0].obj != null && !d.gm.loadingPanel.activeSelf), "no inventory");
             d.Run("click characterBag0");
@@ -146,7 +133,7 @@ public class ScreenTests
             using (Driver d = new Driver())
             {
                 d.Start();
-                LogIn(d, "alice");
+                TowerTests.LogIn(d, "alice");
                 PickTower(d);
                 int tower = GameManager.selectedMap.towerId;
                 Assert.True(d.Until(() => d.server.Relay.UsersOf(tower).Contains("alice")), "not joined");

@@ -17,14 +17,14 @@ using Xunit;
 [Collection("game")]
 public class TowerTests
 {
-    /// <summary>Logs in a user that has played before (no tutorial) with the given gold.</summary>
-    internal static void LogIn(Driver d, string id, int gold = 1000)
+    /// <summary>Logs in a user that has played before (no tutorial); setup changes the account first.</summary>
+    internal static void LogIn(Driver d, string id, Action<GameServer.Account> setup = null)
     {
         lock (d.server.State.Sync)
         {
             GameServer.Account account = d.server.State.CreateAccount(id, "pw");
             account.isNew = false;
-            account.gold = gold;
+            if (setup != null) setup(account);
         }
         d.Run("type inputID " + id);
         d.Run("type inputPass pw");
