@@ -17,29 +17,11 @@ public class AfterBattleTests
     /// Slime Tower (2 floors), goes in and starts the battle at 1-1.</summary>
     internal static void EnterBattle(Driver d, string id = "alice", int[] battleBag = null, int character1 = 0)
     {
-        d.Start();
-        lock (d.server.State.Sync)
+        BattleTests.Enter(d, null, id, account =>
         {
-            GameServer.Account account = d.server.State.CreateAccount(id, "pw");
-            account.isNew = false;
             account.BattleBag.AddRange(battleBag ?? new int[0]);
             account.Equip.character1 = character1;
-        }
-        d.Run("type inputID " + id);
-        d.Run("type inputPass pw");
-        d.Run("click loginButton");
-        Assert.True(d.Until(() => d.gm.mainMenu.activeSelf && !d.gm.loadingPanel.activeSelf), "no main menu");
-        TowerTests.PickTower(d, "selectMapButton", 0, 2);
-        d.Run("click challengeButton");
-        d.Run("click startButton");
-        d.Frame();
-        d.Run("click hireButton");
-        Assert.True(d.Until(() => SelectCharacterGotcha.envelopeOpen), "the envelope did not open");
-        PointerInput.Click(d.gm.selectCharacterGotcha.paperList[0].selectButton.gameObject);
-        Assert.True(d.Until(() => d.gm.goButton.gameObject.activeInHierarchy), "no go button");
-        d.Run("click goButton");
-        Assert.True(d.Until(() => d.scene.inv.checkStartButton.gameObject.activeInHierarchy), "no local bag");
-        d.Run("click checkStartButton");
+        });
         Assert.True(d.Until(() => !BattleManager.isBattleEnd && d.scene.bm.monsterObjects.Count > 0), "no battle");
     }
 

@@ -10,8 +10,9 @@ public class BattleTests
 {
     /// <summary>Logs in, selects Slime Tower, hires, goes in and asks for the battle
     /// (checkStartButton -> BattleRequest); returns while the stage banner is up, the fighters
-    /// placed and no turn loop running yet. monsters: the server's kinds for section 1-1, one of them.</summary>
-    internal static BattleManager Enter(Driver d, string monsters = null)
+    /// placed and no turn loop running yet. monsters: the server's kinds for section 1-1, one of them;
+    /// setup changes the account first.</summary>
+    internal static BattleManager Enter(Driver d, string monsters = null, string id = "alice", System.Action<GameServer.Account> setup = null)
     {
         if (monsters != null)
             lock (d.server.State.Sync)
@@ -21,7 +22,7 @@ public class BattleTests
                 section.minCount = section.maxCount = 1;
             }
         d.Start();
-        TowerTests.LogIn(d, "alice");
+        TowerTests.LogIn(d, id, setup);
         TowerTests.PickTower(d, "selectMapButton", 0, 2);
         d.Run("click challengeButton");
         d.Run("click startButton");
