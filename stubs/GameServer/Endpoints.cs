@@ -31,7 +31,7 @@ namespace GameServer
                     case "tutorial_Complete": { Account a = User(f); a.isNew = false; return Json(a.Row()); }
                     case "goldChange": return GoldChange(f);
                     case "equipment": return Json(new[] { Equip(User(f)) });
-                    case "inventory": return Bag(User(f), Str(f, "type") == "battle" ? User(f).BattleBag : User(f).ServerBag);
+                    case "inventory": { Account a = User(f); return Bag(a, Str(f, "type") == "battle" ? a.BattleBag : a.ServerBag); }
                     case "giveItem": return GiveItem(f);
                     case "useItem": User(f).ServerBag.Remove(Int(f, "item")); return "OK";
                     case "getItem": { Account a = User(f); a.ServerBag.Add(Int(f, "item")); return Bag(a, a.ServerBag); }
