@@ -1144,7 +1144,7 @@ public class BattleManager : MonoBehaviour
     /// </summary>
     public void PlayerBattleStart()
     {
-        foreach (Stats stats in playerObjects)
+        foreach (Stats stats in playerObjects.ToArray())
         {
             if (stats.parent == null && stats.battleEnd == true)
             {
@@ -1186,7 +1186,7 @@ public class BattleManager : MonoBehaviour
     /// </summary>
     public void MonsterBattleStart()
     {
-        foreach (Stats stats in monsterObjects)
+        foreach (Stats stats in monsterObjects.ToArray())
         {
             if (stats.parent == null && stats.battleEnd == true)
             {
@@ -1235,9 +1235,10 @@ public class BattleManager : MonoBehaviour
                 GameManager.instance.BattleEnd(BattleEndType.PLAYERDIE);
                 break;
 
-            // On victory the hero keeps living and isBattleEnd is not set here. Rewards are
-            // applied before the monsters are destroyed.
+            // On victory the hero keeps living. Rewards are applied before the monsters are
+            // destroyed.
             case BattleEndType.MONSTERDIE:
+                isBattleEnd = true;
                 CloseSuicide();
                 playerST.BattleEndReactBuff();
                 Debug.Log("Monster All Die");

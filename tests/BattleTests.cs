@@ -204,4 +204,41 @@ public class BattleTests
             Assert.Equal(slime.GetAttackSpeed(), slime.animator.speed);
         }
     }
+
+    [Fact]
+    public void AWonBattleTakesNoForfeit()
+    {
+        using (Driver d = new Driver())
+        {
+            AfterBattleTests.EnterBattle(d);
+            BattleManager bm = d.scene.bm;
+            bm.items.Add(Item.ItemType.DRUG);
+            foreach (Stats monster in bm.monsterObjects.ToArray()) monster.Damaged(1e6f, (Stats)null, true);
+            Assert.True(d.Until(() => bm.rewardPanel.rewardLocation.childCount > 0), "no reward box");
+            d.Run("click suicideButton");
+            Assert.False(bm.suicidePanel.activeSelf);
+            bm.Suicide();
+            Assert.Equal(Stats.Condition.Nomal, bm.playerST.condition);
+        }
+    }
+
+    [Fact]
+    public void TheBattleAfterASummonStartsBothSides()
+    {
+        using (Driver d = new Driver())
+        {
+            AfterBattleTests.EnterBattle(d);
+            BattleManager bm = d.scene.bm;
+            // Birds called for a second: the battle is won, then they die between battles.
+            bm.playerST.GetBuff(Buff.BuffType.BIRDHELP, "test", 1);
+            Assert.Equal(3, bm.playerObjects.Count(s => s.parent == null));
+            AfterBattleTests.Win(d);
+            Assert.True(d.Until(() => bm.playerObjects.Count(s => s.condition == Stats.Condition.Die) == 2, 100), "the birds lived");
+            d.Run("click checkButton");
+            Assert.True(d.Until(() => d.gm.playerStats.curSection == 2 && !BattleManager.isBattleEnd && bm.monsterObjects.Count > 0), "no next battle");
+            // The monsters' loops started: each bets its coins at once.
+            Assert.True(d.Until(() => bm.monsterObjects.All(m => m.coin < 3), 20), "the monsters stood still");
+            Assert.Same(bm.playerST, bm.playerObjects.Single());
+        }
+    }
 }
