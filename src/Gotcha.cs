@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// <summary>
 /// The battle's coin-bet machine. A fighter bets n coins, the bet gives a ball of colour n - 1, and
 /// the colour decides by chance between the fighter's special skills and its normal ones. The drawn
-/// skill is queued on the fighter; the turn loops use the queue. The hero's pulls are shown as
+/// skill is queued on the fighter, and its units draw by the same ball; the turn loops use the queues. The hero's pulls are shown as
 /// balls, oldest first, and each ball leaves once the hero has used its skill.
 /// </summary>
 public class Gotcha : MonoBehaviour
@@ -106,8 +106,9 @@ public class Gotcha : MonoBehaviour
     }
 
     /// <summary>
-    /// Takes n coins from fighter and queues the drawn skill on it. Nothing happens when the
-    /// fighter has fewer than n coins, n is not a colour, or it has no skill to draw.
+    /// Takes n coins from fighter and queues the drawn skill on it, and a skill drawn by the same
+    /// ball on each of its living units. Nothing happens when the fighter has fewer than n coins,
+    /// n is not a colour, or it has no skill to draw.
     /// </summary>
     public void StartGotcha(Stats fighter, int n)
     {
@@ -119,6 +120,12 @@ public class Gotcha : MonoBehaviour
             return;
         fighter.coin -= n;
         fighter.skillQue.Enqueue(skill);
+        foreach (Stats unit in fighter.units)
+        {
+            Skill unitSkill = unit.condition != Stats.Condition.Die ? Draw(unit, color) : null;
+            if (unitSkill != null)
+                unit.skillQue.Enqueue(unitSkill);
+        }
         if (fighter == BattleManager.instance.playerST)
         {
             GotchaBall ball = Instantiate(ballPrefab, ballParent).GetComponent<GotchaBall>();

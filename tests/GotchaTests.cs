@@ -52,4 +52,25 @@ public class GotchaTests
             Assert.Equal(1, balls.childCount);
         }
     }
+
+    [Fact]
+    public void AFightersPullMovesItsLivingUnitsToo()
+    {
+        using (Driver d = new Driver())
+        {
+            BattleManager bm = BattleTests.Enter(d, "13");
+            Stats slime = bm.monsterObjects.Single(m => m.parent == null), lump = slime.units[0], dead = slime.units[1];
+            dead.Damaged(1000, bm.playerST);
+            // The lump keeps its strikes only (no guard), and always hits.
+            lump.mySkill = lump.mySkill.Where(s => s.target == Skill.SkillTarget.Enemy).ToArray();
+            lump.data.accuracy = 1;
+            d.scene.gotcha.StartGotcha(slime, 1);
+            Assert.Contains(lump.skillQue.Single(), lump.mySkill);
+            Assert.Empty(dead.skillQue);
+
+            // The slime stands still; its pull moves the lump, which strikes the hero's side.
+            slime.GetBuff(Buff.BuffType.STUN, "test", 100);
+            Assert.True(d.Until(() => bm.playerObjects.Any(p => p.data.currentHP < p.GetHP()), 400), "the lump never struck");
+        }
+    }
 }
