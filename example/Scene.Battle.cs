@@ -14,6 +14,7 @@ using Val = Skill.SkillValueType;
 using On = Skill.SkillBuffTarget;
 using BT = Buff.BuffType;
 using It = Item.ItemType;
+using Ev = GameManager.eventType;
 
 public partial class Scene
 {
@@ -24,25 +25,26 @@ public partial class Scene
 
     /// <summary>A fighter: hire rarity (-1: a monster only), whether its plain attack is ranged, its
     /// special move (name, attack type, target, value type and value, shots, the buff it carries,
-    /// on whom, for how long and how much), the item it may drop, and its units.</summary>
+    /// on whom, for how long and how much), the item it may drop, its units, and the tower event its
+    /// special move sets off on the battle's section (NORMAL: none).</summary>
     sealed class FighterRow
     {
         public Ch c; public int epic; public bool ranged; public string name; public Att att; public Tgt target; public Val vt;
-        public float value; public int shots; public BT buff; public On on; public float time, bv; public It drop; public Ch unit; public int units;
+        public float value; public int shots; public BT buff; public On on; public float time, bv; public It drop; public Ch unit; public int units; public Ev ev;
     }
 
     static FighterRow Fighter(Ch c, int epic, bool ranged, string name, Att att, Tgt target, Val vt, float value, int shots,
-        BT buff, On on, float time, float bv, It drop, Ch unit = 0, int units = 0)
+        BT buff, On on, float time, float bv, It drop, Ch unit = 0, int units = 0, Ev ev = Ev.NORMAL)
     {
         return new FighterRow { c = c, epic = epic, ranged = ranged, name = name, att = att, target = target, vt = vt, value = value,
-            shots = shots, buff = buff, on = on, time = time, bv = bv, drop = drop, unit = unit, units = units };
+            shots = shots, buff = buff, on = on, time = time, bv = bv, drop = drop, unit = unit, units = units, ev = ev };
     }
 
     static readonly FighterRow[] fighterTable =
     {
         Fighter(Ch.GreenSlime, -1, false, "끈적 몸통박치기", Att.MELEE, Tgt.Enemy, Val.MULTI, 1.2f, 1, BT.GLUE, On.Target, 5, 0.1f, It.GLUEARMOR),
         Fighter(Ch.RedBird, -1, true, "깃털 폭풍", Att.RANGE, Tgt.Enemy, Val.MULTI, 0.6f, 3, BT.NORMAL, On.Target, 0, 0, It.DEXHAND),
-        Fighter(Ch.FireMan, -1, true, "불덩이", Att.RANGE, Tgt.Enemy, Val.ADD, 5, 1, BT.FIRE, On.Target, 3, 6, It.FIREARMOR),
+        Fighter(Ch.FireMan, -1, true, "불덩이", Att.RANGE, Tgt.Enemy, Val.ADD, 5, 1, BT.FIRE, On.Target, 3, 6, It.FIREARMOR, ev: Ev.EXPLOSION),
         Fighter(Ch.RedSlime, -1, false, "부풀기", Att.MELEE, Tgt.Self, Val.FIX, 0, 1, BT.VITALUP, On.Self, 10, 0.2f, It.STRONGBODY),
         Fighter(Ch.CrazyMan, -1, false, "식사 준비", Att.MELEE, Tgt.Enemy, Val.MULTI, 1.3f, 1, BT.LUNCHTIME, On.Self, 8, 0, It.DRUG),
         Fighter(Ch.FIGHTER, 0, false, "돌진", Att.Charge, Tgt.Enemy, Val.MULTI, 1.5f, 1, BT.STUN, On.Target, 2, 0, It.NONE),
@@ -51,7 +53,7 @@ public partial class Scene
         Fighter(Ch.ARMY, 2, true, "일제 사격", Att.RANGE, Tgt.AllEnemy, Val.MULTI, 0.8f, 1, BT.NORMAL, On.Target, 0, 0, It.NONE, Ch.ARMY_U, 4),
         Fighter(Ch.ARMY_U, -1, true, "사격", Att.RANGE, Tgt.Enemy, Val.MULTI, 1f, 1, BT.NORMAL, On.Target, 0, 0, It.NONE),
         Fighter(Ch.Begger, -1, false, "구걸", Att.MELEE, Tgt.Self, Val.FIX, 0, 1, BT.BEGGING, On.Self, 10, 0, It.DIVIOUS),
-        Fighter(Ch.Wolf, -1, false, "물어뜯기", Att.Charge, Tgt.Enemy, Val.MULTI, 1.3f, 1, BT.BLOOD, On.Target, 10, 5, It.SCARMAKE),
+        Fighter(Ch.Wolf, -1, false, "물어뜯기", Att.Charge, Tgt.Enemy, Val.MULTI, 1.3f, 1, BT.BLOOD, On.Target, 10, 5, It.SCARMAKE, ev: Ev.DARKNESS),
         Fighter(Ch.SHIELDMAN, 3, false, "방패 치기", Att.MELEE, Tgt.Enemy, Val.SHIELDPERCENT, 0.5f, 1, BT.SHIELDBREAK, On.Target, 5, 0.2f, It.NONE),
         Fighter(Ch.PurpleSlime, -1, false, "보라색 덩어리", Att.MELEE, Tgt.Enemy, Val.MULTI, 1f, 1, BT.PURPLELUMP, On.Target, 6, 8, It.PURPLELIQUID, Ch.PurpleSlime_U, 2),
         Fighter(Ch.PurpleSlime_U, -1, false, "덩어리 치기", Att.MELEE, Tgt.Enemy, Val.MULTI, 1f, 1, BT.NORMAL, On.Target, 0, 0, It.NONE),
@@ -218,8 +220,8 @@ public partial class Scene
     }
 
     /// <summary>A fighter a character: a plain Attack (melee or ranged) and a Guard (NORMAL), its
-    /// special move (SKILL); CrazyMan also eats his lunch and PurpleSlime calls its lumps home
-    /// (AFTERSKILL skills the buffs queue or fire).</summary>
+    /// special move (SKILL), which may also set off a tower event (an EVENT casting); CrazyMan also
+    /// eats his lunch and PurpleSlime calls its lumps home (AFTERSKILL skills the buffs queue or fire).</summary>
     void BuildFighters()
     {
         Dictionary<Ch, Stats> made = new Dictionary<Ch, Stats>();
@@ -245,6 +247,17 @@ public partial class Scene
                 special.Add(BattleCasting(Skill.SkillType.SKILL, Val.FIX, 0, false, 1, BT.RETURNPURPLE, On.Self));
                 skills.Add(BattleSkill("귀환", "ReturnHome", Skill.SkillOrNormal.AFTERSKILL, Att.RANGE, Tgt.Enemy, "덩어리가 돌아와 회복시킵니다.",
                     BattleCasting(Skill.SkillType.SKILL, Val.FIX, 0, true, 1, BT.HEAL, On.Target)));
+            }
+            if (r.ev != Ev.NORMAL)
+            {
+                // The event falls on the battle's section (CURRENT) at once, to every client of the tower;
+                // darkness stays there and is stored, a blast passes (stored, it would replay on each load).
+                Skill.SkillCasting cast = BattleCasting(Skill.SkillType.EVENT, Val.FIX, 0, false);
+                cast.eventSkill = r.ev;
+                cast.eventDistrict = GameManager.EventDistrict.CURRENT;
+                cast.eventSend = GameManager.EventSend.Immediately;
+                cast.eventDB = r.ev == Ev.EXPLOSION ? GameManager.DB.NOTNEED : GameManager.DB.NEED;
+                special.Add(cast);
             }
             string desc = r.vt == Val.MULTI ? "공격력의 percent0% 피해. " : r.vt == Val.ADD ? "공격력 + value0 피해. " : r.vt == Val.SHIELDPERCENT ? "방어의 percent0% 추가 피해. " : "";
             if (r.buff != BT.NORMAL) desc += "효과 buffTime0초.";

@@ -4,6 +4,7 @@
 // (RawPlayer): the game's statics (GameManager.instance, Tower.floor, UIControl.gameBuffer, the
 // socket) allow one game client a process. It sends events as the game does: eventStart_new.php,
 // then the reply's row on the socket as eventStart.
+// Monsters' special moves set off DARKNESS and EXPLOSION (issue 22) in a battle of BattleTests.Enter.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -39,6 +40,55 @@ public class EventTests
     {
         d.scene.bm.GetCard(type, d.scene.bm.playerST);
         PointerInput.Drag(d.scene.bm.cardDeck.Deck.Last().gameObject, target);
+    }
+
+    /// <summary>Enters a battle against one monster of the kind (BattleTests.Enter) and queues its
+    /// special move, as a bet that draws it does.</summary>
+    static Stats Special(Driver d, string kind)
+    {
+        BattleTests.Enter(d, kind);
+        Assert.True(d.Until(() => !BattleManager.isBattleEnd, 100), "no battle");
+        Stats monster = d.scene.bm.monsterObjects.Single();
+        monster.skillQue.Enqueue(monster.mySkill.Single(s => s.skillOrNormal == Skill.SkillOrNormal.SKILL));
+        return monster;
+    }
+
+    [Fact]
+    public void TheWolfsBiteDarkensItsSectionForEveryClientAndTheHerosSide()
+    {
+        using (Driver d = new Driver())
+        using (RawPlayer bob = new RawPlayer("bob", 1))
+        {
+            Stats wolf = Special(d, "11");
+            Stats hero = d.scene.bm.playerST;
+            Assert.True(d.Until(() => Shows(At(1, 1), GameManager.eventType.DARKNESS) && hero.myBuff.ContainsKey(Buff.BuffType.DARK), 200), "no darkness");
+            Assert.False(wolf.myBuff.ContainsKey(Buff.BuffType.DARK));
+            Assert.Equal("DARKNESS", Stored(d, 1, 1));
+            Assert.Contains("\"state\":\"DARKNESS\",\"isNeedDB\":1,\"send\":2", bob.Received());
+        }
+    }
+
+    [Fact]
+    public void TheFireMansFireballBlowsUpItsSectionForEveryClientHurtingAndBurningAllInIt()
+    {
+        using (Driver d = new Driver())
+        using (RawPlayer bob = new RawPlayer("bob", 1))
+        {
+            Stats fireMan = Special(d, "2");
+            Stats hero = d.scene.bm.playerST;
+            // A sturdier fire man, who lives through his own blast (his 80 HP would not).
+            fireMan.data.currentHP = 500;
+            float hp = hero.data.currentHP;
+            // Only the blast hurts the fire man (the hero does not act); it hurts and burns the hero too.
+            Assert.True(d.Until(() => fireMan.data.currentHP < 500, 200), "no explosion");
+            Assert.True(At(1, 1).explosion.GetComponent<ParticleSystem>().IsAlive(false));
+            Assert.True(fireMan.myBuff.ContainsKey(Buff.BuffType.FIRE) && hero.myBuff.ContainsKey(Buff.BuffType.FIRE));
+            Assert.True(hp - hero.data.currentHP >= 80 - hero.GetDefenceValue());
+            // The blast passes: the section stays as stored, every client was told.
+            Assert.Equal("NORMAL", Stored(d, 1, 1));
+            Assert.Equal("NORMAL", At(1, 1).data.state);
+            Assert.Contains("\"state\":\"EXPLOSION\",\"isNeedDB\":0,\"send\":2", bob.Received());
+        }
     }
 
     [Fact]
