@@ -3,8 +3,8 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
-/// Clicking a map tile stores its data both here and in GameManager.selectedMap, then hands it to
-/// GameManager.
+/// Clicking a map tile stores its data here as the tower looked at, then hands it to GameManager.
+/// The chosen tower, GameManager.selectedMap, is set by the challenge (GameManager.MapSelectComplete).
 /// </summary>
 public class MapLump : MonoBehaviour, IPointerClickHandler {
     public MapData data;
@@ -13,7 +13,6 @@ public class MapLump : MonoBehaviour, IPointerClickHandler {
 
     public void OnPointerClick(PointerEventData eventData) {
         tempSelectMap = data;
-        GameManager.selectedMap = tempSelectMap;
         GameManager.instance.SelectMapData(data);
         if(GameManager.tutorial)
         {

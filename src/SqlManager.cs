@@ -622,7 +622,7 @@ public class SqlManager : MonoBehaviour {
         Debug.Log("FIX JSON : " + towerD);
         
         
-        GameManager.instance.MakeTowerUI(GameManager.selectedMap.maxFloor, towerD);
+        GameManager.instance.MakeTowerUI(data.maxFloor, towerD);
 
 
         //타워 초기화가 끝나면 현재 위치정보를 받고, 타워잠금을 처리. 

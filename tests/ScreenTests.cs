@@ -135,7 +135,7 @@ public class ScreenTests
                 d.Start();
                 TowerTests.LogIn(d, "alice");
                 PickTower(d);
-                int tower = GameManager.selectedMap.towerId;
+                int tower = MapLump.tempSelectMap.towerId;
                 Assert.True(d.Until(() => d.server.Relay.UsersOf(tower).Contains("alice")), "not joined");
 
                 d.server.Stop();

@@ -119,6 +119,30 @@ public class TowerTests
     }
 
     [Fact]
+    public void ClosingTheListAfterLookingAtATowerGoesBackToTheChosenOneOrToNone()
+    {
+        using (Driver d = new Driver())
+        {
+            d.Start();
+            LogIn(d, "alice");
+            // None chosen: the tower looked at is taken down.
+            PickTower(d, "selectMapButton", 0, 2);
+            d.Run("click closeSelectMap");
+            Assert.Empty(Tower.floor);
+            Assert.Contains("locationText: 선택한 타워가 없습니다 , 0 - 0", d.Show());
+
+            // Tower of Trials chosen, Slime Tower looked at: Tower of Trials is built and joined again.
+            PickTower(d, "selectMapButton", 1, 5);
+            d.Run("click challengeButton");
+            PickTower(d, "changeMapButton", 0, 2);
+            d.Run("click closeSelectMap");
+            Assert.True(d.Until(() => Tower.floor.Count == 5 && !d.gm.loadingPanel.activeSelf), "the chosen tower was not rebuilt");
+            Assert.Contains("locationText: Tower of Trials , 0 - 0", d.Show());
+            Assert.True(d.Until(() => d.server.Relay.UsersOf(2).Contains("alice")), "not joined to the chosen tower");
+        }
+    }
+
+    [Fact]
     public void TheLiveMapShowsThePlayersOfTheTowerAndFollowsThem()
     {
         using (Driver d = new Driver())

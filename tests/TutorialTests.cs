@@ -58,12 +58,12 @@ public class TutorialTests
             d.Run("click map0");
             Step(d, "위에 탑은 탑의 현재 상황입니다.");
             Assert.True(d.Until(() => Tower.floor.Count == 1 && !d.gm.loadingPanel.activeSelf), "no tower");
-            Assert.Equal(0, GameManager.selectedMap.towerId);
             Next(d);
             Step(d, "이곳은 탑 이름, 특징");
             Next(d);
             Step(d, "\"도전\" 버튼을 눌러");
             d.Run("click challengeButton");
+            Assert.Equal(0, GameManager.selectedMap.towerId);
             Step(d, "탑에 들어가기 전에");
             Next(d);
             Step(d, "\"입장\" 버튼을 터치하세요.");
