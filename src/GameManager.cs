@@ -1544,11 +1544,15 @@ public class GameManager : MonoBehaviour
 
     public void DropItem(Item item, InventoryBag.BagType type)
     {
-        // Only items from the normal bag are removed on the server. Items from other bags are only
-        // destroyed locally.
+        // Only items from the normal bag are removed on the server. A local item leaves the local
+        // bag's list too, as a used one does; items from other bags are only destroyed locally.
         if(type == InventoryBag.BagType.NORMAL)
         {
             SqlManager.Instance.UseItemRequest(item);
+        }
+        else if(type == InventoryBag.BagType.LOCAL)
+        {
+            inventoryManager.DeleteItem(item, item.GetComponentInParent<InventoryBag>());
         }
         Destroy(item.gameObject);
     }

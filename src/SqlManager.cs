@@ -1225,8 +1225,8 @@ public class SqlManager : MonoBehaviour {
 
         bool isBagEmpty = false;
         int itemCount = item.Length;
-        for(int i=0;i<InventoryManager.instance.localInventorySpace.Length;i++) {
-            if(InventoryManager.instance.localInventorySpace[i].obj == null) {
+        for(int i=0;i<InventoryManager.instance.battleInventorySpace.Length;i++) {
+            if(InventoryManager.instance.battleInventorySpace[i].obj == null) {
                 itemCount -= 1;
                 if(itemCount == 0) {
                     isBagEmpty = true;

@@ -15,12 +15,13 @@ public class AfterBattleTests
 {
     /// <summary>Logs in (a played account: gold, battle bag and equipment as given), hires on
     /// Slime Tower (2 floors), goes in and starts the battle at 1-1.</summary>
-    internal static void EnterBattle(Driver d, string id = "alice", int[] battleBag = null, int character1 = 0)
+    internal static void EnterBattle(Driver d, string id = "alice", int[] battleBag = null, int character1 = 0, int orb = 0)
     {
         BattleTests.Enter(d, null, id, account =>
         {
             account.BattleBag.AddRange(battleBag ?? new int[0]);
             account.Equip.character1 = character1;
+            account.Equip.orb = orb;
         });
         Assert.True(d.Until(() => !BattleManager.isBattleEnd && d.scene.bm.monsterObjects.Count > 0), "no battle");
     }
@@ -196,11 +197,13 @@ public class AfterBattleTests
     }
 
     [Fact]
-    public void TheResultPanelAfterADeathKeepsHalfByTheAdAndSendsTheBagBack()
+    public void TheResultPanelAfterADeathLosesTheEquipmentKeepsHalfByTheAdAndSendsTheBagBack()
     {
         using (Driver d = new Driver())
         {
-            EnterBattle(d, battleBag: new[] { 1, 2, 8, 9 });
+            EnterBattle(d, battleBag: new[] { 1, 2 }, character1: 9, orb: 6);
+            foreach (Item.ItemType found in new[] { Item.ItemType.HPPORTION, Item.ItemType.MTPORTION, Item.ItemType.DRUG, Item.ItemType.DRUG })
+                d.gm.GetItem(ItemManager.itemList[found].GetComponent<Item>()); // as reward boxes hand them over
             string hero = d.scene.bm.playerST.data.characterName;
             d.Run("click suicideButton");
             d.Run("click suicideYesButton");
@@ -211,21 +214,23 @@ public class AfterBattleTests
             Assert.Contains("lastFloor: 1 층 1 구간", screen);
             Assert.Contains("lastLevel: 1", screen);
             Assert.Contains("deadReason: 자살", screen);
-            Assert.Equal(new[] { 1, 2, 8, 9 }, d.scene.inv.resultInventorySpace.Where(s => s.obj != null).Select(s => (int)s.obj.GetComponent<Item>().data.item).OrderBy(i => i).ToArray());
+            Assert.Equal(new[] { 1, 1, 2, 2, 6, 8, 8, 9 }, d.scene.inv.resultInventorySpace.Where(s => s.obj != null).Select(s => (int)s.obj.GetComponent<Item>().data.item).OrderBy(i => i).ToArray());
             Assert.Empty(d.scene.inv.localInventory);
             Assert.True(d.Until(() => { lock (d.server.State.Sync) return !d.server.State.Positions.ContainsKey("alice"); }), "the run did not end");
+            GameServer.Account alice = d.server.State.Users["alice"];
+            lock (d.server.State.Sync) Assert.True(Enumerable.Range(0, 6).All(n => alice.Equip.GetSlot(n) == 0), "the equipment stayed");
 
             Assert.True(d.Until(() => d.gm.battleResult.adButton.gameObject.activeSelf && d.gm.battleResult.deadStamp.gameObject.activeSelf), "no ad offer");
             d.Run("click adButton");
             Assert.False(d.gm.battleResult.adButton.gameObject.activeSelf);
             int[] kept = d.scene.inv.localInventory.Select(i => (int)i.item).OrderBy(i => i).ToArray();
-            Assert.Equal(2, kept.Length);
-            Assert.Equal(2, d.scene.inv.closePrefabList.Count);
+            Assert.Equal(4, kept.Length);
+            Assert.Equal(4, d.scene.inv.closePrefabList.Count);
 
             d.Run("click closeResultButton");
             Assert.True(d.Until(() => !d.gm.battleResultPanel.activeSelf && d.gm.battleInventory.activeSelf), "no bag editor");
-            Assert.True(d.Until(() => { lock (d.server.State.Sync) return d.server.State.Users["alice"].BattleBag.OrderBy(i => i).SequenceEqual(kept); }), "the bag was not sent back");
-            Assert.True(d.Until(() => d.scene.inv.battleInventory.Count == 2));
+            Assert.True(d.Until(() => { lock (d.server.State.Sync) return alice.BattleBag.OrderBy(i => i).SequenceEqual(kept); }), "the bag was not sent back");
+            Assert.True(d.Until(() => d.scene.inv.battleInventory.Count == 4));
             Assert.Equal(kept, d.scene.inv.battleInventory.Select(i => (int)i.item).OrderBy(i => i).ToArray());
             Assert.True(d.gm.startButton.GetComponent<UnityEngine.UI.Button>().interactable);
         }

@@ -202,6 +202,25 @@ public class InventoryTests
     }
 
     [Fact]
+    public void InABattleADroppedPotionStaysOutOfTheLocalBag()
+    {
+        using (Driver d = new Driver())
+        {
+            BattleTests.Enter(d, setup: a => a.BattleBag.AddRange(new[] { 1, 2 }));
+            // Enter taps goButton as soon as it shows, before the battle-bag editor's reply: close it.
+            if (d.scene.inv.editInventory) d.Run("click inventoryCloseButton");
+            d.Run("click localInventoryButton");
+            Assert.Equal(new[] { 1, 2, 0 }, Shown(d.scene.inv.localInventorySpace).Take(3));
+            d.Run("click localInventorySpace0");
+            d.Run("click dropButton");
+            d.Run("click closeLocal");
+            d.Frame();
+            d.Run("click localInventoryButton");
+            Assert.Equal(new[] { 2, 0, 0 }, Shown(d.scene.inv.localInventorySpace).Take(3));
+        }
+    }
+
+    [Fact]
     public void InABattleAPotionHealsTheHeroAndEquippedItemsJoinHim()
     {
         using (Driver d = new Driver())

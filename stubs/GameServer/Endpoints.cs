@@ -257,7 +257,8 @@ namespace GameServer
         }
 
         /// <summary>type 0 Die, 1 GOHOME. Ends the run: the position is removed and the run's gold
-        /// credited (once: only while a position exists); a death empties the battle bag. Every
+        /// credited (once: only while a position exists); a death empties the battle bag and the
+        /// equipment (going home and clearing empty it by equipItem_Data.php). Every
         /// connection of the tower gets a playerDie row.</summary>
         string PlayerDie(Dictionary<string, string> f)
         {
@@ -272,7 +273,7 @@ namespace GameServer
                 if (S.Users.TryGetValue(userId, out a))
                 {
                     a.gold += Math.Max(0, Int(f, "gold"));
-                    if (Int(f, "type") == 0) a.BattleBag.Clear();
+                    if (Int(f, "type") == 0) { a.BattleBag.Clear(); a.Equip = new EquipRow(); }
                 }
             }
             server.Relay.Send(row.towerId, new List<GameRow> { row });
