@@ -622,7 +622,7 @@ public class SqlManager : MonoBehaviour {
         Debug.Log("FIX JSON : " + towerD);
         
         
-        GameManager.instance.MakeTowerUI(GameManager.selectedMap.maxFloor, towerD);
+        GameManager.instance.MakeTowerUI(data.maxFloor, towerD);
 
 
         //타워 초기화가 끝나면 현재 위치정보를 받고, 타워잠금을 처리. 
@@ -1225,8 +1225,8 @@ public class SqlManager : MonoBehaviour {
 
         bool isBagEmpty = false;
         int itemCount = item.Length;
-        for(int i=0;i<InventoryManager.instance.localInventorySpace.Length;i++) {
-            if(InventoryManager.instance.localInventorySpace[i].obj == null) {
+        for(int i=0;i<InventoryManager.instance.battleInventorySpace.Length;i++) {
+            if(InventoryManager.instance.battleInventorySpace[i].obj == null) {
                 itemCount -= 1;
                 if(itemCount == 0) {
                     isBagEmpty = true;
