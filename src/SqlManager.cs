@@ -1223,16 +1223,9 @@ public class SqlManager : MonoBehaviour {
     IEnumerator LocalToBattle(Item[] item) {
         GameManager.instance.LoadingStart();
 
-        bool isBagEmpty = false;
-        int itemCount = item.Length;
-        for(int i=0;i<InventoryManager.instance.battleInventorySpace.Length;i++) {
-            if(InventoryManager.instance.battleInventorySpace[i].obj == null) {
-                itemCount -= 1;
-                if(itemCount == 0) {
-                    isBagEmpty = true;
-                }
-            }
-        }
+        // The kept items become the battle bag (those carried into the run are among them), so
+        // they fit when there are no more of them than its slots.
+        bool isBagEmpty = item.Length <= InventoryManager.instance.battleInventorySpace.Length;
     
         if(isBagEmpty) {
             string itemInfo = string.Empty;

@@ -201,8 +201,8 @@ public class AfterBattleTests
     {
         using (Driver d = new Driver())
         {
-            EnterBattle(d, battleBag: new[] { 1, 2 }, character1: 9, orb: 6);
-            foreach (Item.ItemType found in new[] { Item.ItemType.HPPORTION, Item.ItemType.MTPORTION, Item.ItemType.DRUG, Item.ItemType.DRUG })
+            EnterBattle(d, battleBag: new[] { 1, 2, 2 }, character1: 9, orb: 6);
+            foreach (Item.ItemType found in new[] { Item.ItemType.HPPORTION, Item.ItemType.DRUG, Item.ItemType.DRUG })
                 d.gm.GetItem(ItemManager.itemList[found].GetComponent<Item>()); // as reward boxes hand them over
             string hero = d.scene.bm.playerST.data.characterName;
             d.Run("click suicideButton");
