@@ -14,7 +14,9 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         public Sprite sprite;
-        public float fillAmount = 1f;
+        [SerializeField] float m_FillAmount = 1f;
+        /// <summary>As in Unity, kept within 0..1.</summary>
+        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
     }
 
     public class Text : Graphic
