@@ -3,6 +3,7 @@
 // the tests run the same commands.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -58,8 +59,10 @@ public static class Commands
     }
 
     /// <summary>What the screen shows: "name: text" for every active Text or InputField that is not
-    /// empty, "[name]" for every active Button ("[name -]" when it is not interactable) and every
-    /// other object that takes touches (cards, fighters, sections, bag slots).</summary>
+    /// empty, "name: fill 0.42" for every active Image not filled whole, "[name]" for every active
+    /// Button ("[name -]" when it is not interactable), "[name on]" or "[name off]" for every active
+    /// Toggle, and "[name]" for every other object that takes touches (cards, fighters, sections,
+    /// bag slots).</summary>
     public static string Show(Scene scene)
     {
         StringBuilder screen = new StringBuilder();
@@ -69,8 +72,12 @@ public static class Commands
             InputField input = go.GetComponent<InputField>();
             string shown = text != null ? text.text : input != null ? input.text : null;
             if (!string.IsNullOrEmpty(shown)) screen.AppendLine(go.name + ": " + shown.Replace("\n", " "));
+            Image image = go.GetComponent<Image>();
+            if (image != null && image.fillAmount != 1f) screen.AppendLine(go.name + ": fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
             Button button = go.GetComponent<Button>();
+            Toggle toggle = go.GetComponent<Toggle>();
             if (button != null) screen.AppendLine("[" + go.name + (button.interactable ? "]" : " -]"));
+            else if (toggle != null) screen.AppendLine("[" + go.name + (toggle.isOn ? " on]" : " off]"));
             else if (go.GetComponent<IEventSystemHandler>() != null) screen.AppendLine("[" + go.name + "]");
         }
         return screen.ToString();
