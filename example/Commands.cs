@@ -42,14 +42,17 @@ public static class Commands
         }
     }
 
-    /// <summary>The first active object of that name, in hierarchy order; of several, the first
-    /// whose button can be pressed, as a player taps the one that is enabled.</summary>
+    /// <summary>The active object of that name, in hierarchy order (as `show` lists them): for
+    /// "name#n" the n-th (from 1); else the first whose button can be pressed, as a player taps the
+    /// one that is enabled, or the first.</summary>
     public static GameObject Find(Scene scene, string name)
     {
+        int hash = name.LastIndexOf('#'), n = hash > 0 ? int.Parse(name.Substring(hash + 1)) : 0;
         GameObject found = null;
         foreach (GameObject go in Active(scene.root.transform))
         {
-            if (go.name != name) continue;
+            if (go.name != (hash > 0 ? name.Substring(0, hash) : name)) continue;
+            if (n > 0) { if (--n == 0) return go; continue; }
             Button button = go.GetComponent<Button>();
             if (button == null || button.interactable) return go;
             if (found == null) found = go;

@@ -78,7 +78,7 @@ public class HireTests
             Assert.Equal(pick, scg.selectCharacterIndex);
 
             SelectCharacter picked = scg.paperList[pick];
-            PointerInput.Click(picked.selectButton.gameObject);
+            d.Run("click selectButton#" + (pick + 1));
             Assert.True(d.Until(() => d.gm.goButton.gameObject.activeInHierarchy, 100), "no go button");
             Assert.Equal(picked.thisStatus.character, SelectCharacterGotcha.selectCharacter);
             Assert.Same(picked.thisStatus.playerPrefab, SelectCharacterGotcha.characterPrefab);
