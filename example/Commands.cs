@@ -1,6 +1,6 @@
 // The host's part: stands in for the touch screen. Typed commands, one a line, are delivered as
-// Unity's event system would deliver touches; `show` prints what the screen shows. The example and
-// the tests run the same commands.
+// Unity's event system would deliver touches, inside a frame (Frame's touches); `show` prints what
+// the screen shows. The example and the tests run the same commands.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -13,10 +13,12 @@ public static class Commands
 {
     static readonly List<KeyCode> pressed = new List<KeyCode>();
 
-    /// <summary>Runs one frame; keys pressed by `key` are released after it.</summary>
-    public static void Frame(float deltaTime)
+    /// <summary>Runs one frame; touches (commands to Run) run where Unity's event system runs, after
+    /// Start and before Update, so what a touch destroys goes at this frame's end. Keys pressed by
+    /// `key` are released after the frame.</summary>
+    public static void Frame(float deltaTime, Action touches = null)
     {
-        PlayerLoop.Frame(deltaTime);
+        PlayerLoop.Frame(deltaTime, touches);
         foreach (KeyCode key in pressed) Input.SetKey(key, false);
         pressed.Clear();
     }

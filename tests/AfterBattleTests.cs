@@ -6,6 +6,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -134,7 +135,10 @@ public class AfterBattleTests
             StringWriter requests = new StringWriter();
             d.server.Log = requests;
 
-            d.Run("click selectionText1");
+            // The server's playerDie echo comes after the touch's frame (the lock holds the server)
+            // and before the next one: the hero is gone by then, so it is no death in battle.
+            lock (d.server.State.Sync) d.Run("click selectionText1");
+            SpinWait.SpinUntil(() => UIControl.gameBuffer.ToArray().Any(m => m.Contains("playerDie")), 2000);
             Assert.False(d.gm.selectionPanel.gameObject.activeSelf);
             Assert.True(d.gm.battleResultPanel.activeSelf);
             screen = d.Show();
@@ -148,6 +152,10 @@ public class AfterBattleTests
             lock (requests) Assert.Single(requests.ToString().Split('\n').Where(l => l.Contains("playerDie.php")));
             // The kept armour is in the result bag.
             Assert.Contains(Item.ItemType.WOODARMOR, d.scene.inv.resultInventory.Select(i => i.item));
+            // A death's stamp and ad offer would come 2 s after the panel.
+            for (int i = 0; i < 60; i++) d.Frame();
+            Assert.False(d.gm.battleResult.deadStamp.gameObject.activeSelf);
+            Assert.DoesNotContain("[adButton]", d.Show());
         }
     }
 

@@ -65,10 +65,14 @@ public class BattleTests
             Assert.True(d.Until(() => bm.hpImage.fillAmount < 1, 1000), "the hero was never hit");
 
             // A pull by hand: a coin for a queued skill and its ball, which leaves once used; then auto.
+            // Seen in the touch's frame, before the hero's turn can take the skill or a coin come.
             int coins = bm.playerST.coin;
-            d.Run("click gotchaClick");
-            Assert.Equal(coins - 1, bm.playerST.coin);
-            Assert.Single(bm.playerST.skillQue);
+            d.Frame(() =>
+            {
+                Commands.Run(d.scene, "click gotchaClick");
+                Assert.Equal(coins - 1, bm.playerST.coin);
+                Assert.Single(bm.playerST.skillQue);
+            });
             Assert.Equal(1, d.scene.gotcha.ballParent.childCount);
             Assert.True(d.Until(() => d.scene.gotcha.ballParent.childCount == 0, 100), "the ball stayed");
             d.Run("click gotchaAuto");

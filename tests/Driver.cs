@@ -1,6 +1,6 @@
 // The tests' driver: starts the server stand-in in-process and the game on the scene the example
 // builds, advances frames with a fixed step, and types, clicks and reads the screen through the
-// example's commands.
+// example's commands, each run inside a frame as the example runs them.
 using System;
 using System.IO;
 using System.Reflection;
@@ -44,9 +44,9 @@ public sealed class Driver : IDisposable
         Assert.True(Until(() => !gm.loadingPanel.activeSelf), "the version check did not end");
     }
 
-    public void Frame()
+    public void Frame(Action touches = null)
     {
-        Commands.Frame(0.05f);
+        Commands.Frame(0.05f, touches);
     }
 
     /// <summary>Advances frames until the condition holds, at most the given count; sleeps a
@@ -61,9 +61,12 @@ public sealed class Driver : IDisposable
         return condition();
     }
 
+    /// <summary>Runs the command in a frame; returns what `show` prints, otherwise null.</summary>
     public string Run(string command)
     {
-        return Commands.Run(scene, command);
+        string shown = null;
+        Frame(() => shown = Commands.Run(scene, command));
+        return shown;
     }
 
     public string Show()

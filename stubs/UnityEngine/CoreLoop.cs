@@ -45,9 +45,10 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Stand-in only: the host drives the game with Frame(deltaTime) on one thread. A frame runs
-    /// Start (for behaviours not started yet), Update, resumes coroutines, advances Animators, runs
-    /// end-of-frame coroutines, then carries out Destroy calls that are due.
+    /// Stand-in only: the host drives the game with Frame(deltaTime, input) on one thread. A frame
+    /// runs Start (for behaviours not started yet), the host's input (where Unity's event system
+    /// delivers touches), Update, resumes coroutines, advances Animators, runs end-of-frame
+    /// coroutines, then carries out Destroy calls that are due.
     /// </summary>
     public static class PlayerLoop
     {
@@ -59,7 +60,7 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
         internal static int frameCount;
 
-        public static void Frame(float deltaTime)
+        public static void Frame(float deltaTime, Action input = null)
         {
             frameCount++;
             Time.deltaTime = deltaTime;
@@ -67,6 +68,7 @@ namespace UnityEngine
             var snapshot = behaviours.ToArray();
             foreach (var b in snapshot)
                 if (!b.started && b.awoken && b.isActiveAndEnabled) { b.started = true; Messages.Send(b, "Start"); }
+            if (input != null) input();
             foreach (var b in snapshot)
                 if (b.started && b.isActiveAndEnabled) Messages.Send(b, "Update");
             foreach (var c in coroutines.ToArray())
