@@ -1,8 +1,9 @@
 // The host's part: stands in for the touch screen. Typed commands, one a line, are delivered as
-// Unity's event system would deliver touches; `show` prints what the screen shows. The example and
-// the tests run the same commands.
+// Unity's event system would deliver touches, inside a frame (Frame's touches); `show` prints what
+// the screen shows. The example and the tests run the same commands.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -12,10 +13,12 @@ public static class Commands
 {
     static readonly List<KeyCode> pressed = new List<KeyCode>();
 
-    /// <summary>Runs one frame; keys pressed by `key` are released after it.</summary>
-    public static void Frame(float deltaTime)
+    /// <summary>Runs one frame; touches (commands to Run) run where Unity's event system runs, after
+    /// Start and before Update, so what a touch destroys goes at this frame's end. Keys pressed by
+    /// `key` are released after the frame.</summary>
+    public static void Frame(float deltaTime, Action touches = null)
     {
-        PlayerLoop.Frame(deltaTime);
+        PlayerLoop.Frame(deltaTime, touches);
         foreach (KeyCode key in pressed) Input.SetKey(key, false);
         pressed.Clear();
     }
@@ -41,14 +44,17 @@ public static class Commands
         }
     }
 
-    /// <summary>The first active object of that name, in hierarchy order; of several, the first
-    /// whose button can be pressed, as a player taps the one that is enabled.</summary>
+    /// <summary>The active object of that name, in hierarchy order (as `show` lists them): for
+    /// "name#n" the n-th (from 1); else the first whose button can be pressed, as a player taps the
+    /// one that is enabled, or the first.</summary>
     public static GameObject Find(Scene scene, string name)
     {
+        int hash = name.LastIndexOf('#'), n = hash > 0 ? int.Parse(name.Substring(hash + 1)) : 0;
         GameObject found = null;
         foreach (GameObject go in Active(scene.root.transform))
         {
-            if (go.name != name) continue;
+            if (go.name != (hash > 0 ? name.Substring(0, hash) : name)) continue;
+            if (n > 0) { if (--n == 0) return go; continue; }
             Button button = go.GetComponent<Button>();
             if (button == null || button.interactable) return go;
             if (found == null) found = go;
@@ -58,8 +64,10 @@ public static class Commands
     }
 
     /// <summary>What the screen shows: "name: text" for every active Text or InputField that is not
-    /// empty, "[name]" for every active Button ("[name -]" when it is not interactable) and every
-    /// other object that takes touches (cards, fighters, sections, bag slots).</summary>
+    /// empty, "name: fill 0.42" for every active Image not filled whole, "[name]" for every active
+    /// Button ("[name -]" when it is not interactable), "[name on]" or "[name off]" for every active
+    /// Toggle, and "[name]" for every other object that takes touches (cards, fighters, sections,
+    /// bag slots).</summary>
     public static string Show(Scene scene)
     {
         StringBuilder screen = new StringBuilder();
@@ -69,8 +77,12 @@ public static class Commands
             InputField input = go.GetComponent<InputField>();
             string shown = text != null ? text.text : input != null ? input.text : null;
             if (!string.IsNullOrEmpty(shown)) screen.AppendLine(go.name + ": " + shown.Replace("\n", " "));
+            Image image = go.GetComponent<Image>();
+            if (image != null && image.fillAmount != 1f) screen.AppendLine(go.name + ": fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
             Button button = go.GetComponent<Button>();
+            Toggle toggle = go.GetComponent<Toggle>();
             if (button != null) screen.AppendLine("[" + go.name + (button.interactable ? "]" : " -]"));
+            else if (toggle != null) screen.AppendLine("[" + go.name + (toggle.isOn ? " on]" : " off]"));
             else if (go.GetComponent<IEventSystemHandler>() != null) screen.AppendLine("[" + go.name + "]");
         }
         return screen.ToString();
