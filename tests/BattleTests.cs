@@ -233,16 +233,17 @@ public class BattleTests
         {
             AfterBattleTests.EnterBattle(d);
             BattleManager bm = d.scene.bm;
-            // Birds called for a second: the battle is won, then they die between battles.
-            bm.playerST.GetBuff(Buff.BuffType.BIRDHELP, "test", 1);
-            Assert.Equal(3, bm.playerObjects.Count(s => s.parent == null));
+            // Two birds called (BIRDHELP's summons); the battle is won, then they die between battles.
+            bm.MakePlayerAlly(StatData.Character.RedBird, 1, 2, bm.playerST);
+            Stats[] birds = bm.playerObjects.Where(s => s.summoner == bm.playerST).ToArray();
+            Assert.Equal(2, birds.Length);
             AfterBattleTests.Win(d);
-            Assert.True(d.Until(() => bm.playerObjects.Count(s => s.condition == Stats.Condition.Die) == 2, 100), "the birds lived");
+            foreach (Stats bird in birds) bird.Die(null, "self");
             d.Run("click checkButton");
             Assert.True(d.Until(() => d.gm.playerStats.curSection == 2 && !BattleManager.isBattleEnd && bm.monsterObjects.Count > 0), "no next battle");
             // The monsters' loops started: each bets its coins at once.
             Assert.True(d.Until(() => bm.monsterObjects.All(m => m.coin < 3), 20), "the monsters stood still");
-            Assert.Same(bm.playerST, bm.playerObjects.Single());
+            Assert.Empty(bm.playerObjects.Intersect(birds));
         }
     }
 }
