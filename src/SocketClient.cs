@@ -258,17 +258,18 @@ public class SocketClient : MonoBehaviour
 
     /// <summary>
     /// Only acts while the thread flag is set, so repeated calls queue a single reconnect. The flag
-    /// is cleared before Abort because this can run on the socket thread itself.
+    /// is cleared first: closing the socket ends the socket thread's read, which calls Out again,
+    /// and this can run on the socket thread itself.
     /// </summary>
     public void Out()
     {
         if (Socket_Thread_Flag == true)
         {
             Debug.Log("Out Okay");
+            Socket_Thread_Flag = false;
             clientSocket.Close();
             clientSocket = null;
             socketQue.Enqueue(SocketCoroutine.Reconnect);
-            Socket_Thread_Flag = false;
             Socket_Thread.Abort();
         }
     }
