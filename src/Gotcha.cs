@@ -5,8 +5,9 @@ using UnityEngine.UI;
 /// <summary>
 /// The battle's coin-bet machine. A fighter bets n coins, the bet gives a ball of colour n - 1, and
 /// the colour decides by chance between the fighter's special skills and its normal ones. The drawn
-/// skill is queued on the fighter, and its units draw by the same ball; the turn loops use the queues. The hero's pulls are shown as
-/// balls, oldest first, and each ball leaves once the hero has used its skill.
+/// skill is queued on the fighter, and its units draw by the same ball; the turn loops use the
+/// queues. The hero's pulls are shown as balls, oldest first, and each ball leaves once the hero
+/// has used its skill.
 /// </summary>
 public class Gotcha : MonoBehaviour
 {
