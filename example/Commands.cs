@@ -50,10 +50,11 @@ public static class Commands
     public static GameObject Find(Scene scene, string name)
     {
         int hash = name.LastIndexOf('#'), n = hash > 0 ? int.Parse(name.Substring(hash + 1)) : 0;
+        string plain = hash > 0 ? name.Substring(0, hash) : name;
         GameObject found = null;
         foreach (GameObject go in Active(scene.root.transform))
         {
-            if (go.name != (hash > 0 ? name.Substring(0, hash) : name)) continue;
+            if (go.name != plain) continue;
             if (n > 0) { if (--n == 0) return go; continue; }
             Button button = go.GetComponent<Button>();
             if (button == null || button.interactable) return go;
