@@ -28,6 +28,8 @@ public class SocketClient : MonoBehaviour
 
     private void Update()
     {
+        // The socket thread queues too, so the queue is only touched under its lock.
+        lock (socketQue)
         if (socketQue.Count > 0)
         {
             // One queued request is handled each frame.
@@ -102,7 +104,7 @@ public class SocketClient : MonoBehaviour
                 clientSocket.Connect("game-server.example", 9000);
                 if (socketChaser == null)
                 {
-                    socketQue.Enqueue(SocketCoroutine.Chaser);
+                    lock (socketQue) socketQue.Enqueue(SocketCoroutine.Chaser);
                 }
             }
 
@@ -116,6 +118,8 @@ public class SocketClient : MonoBehaviour
 
             Debug.Log("start tcpip\n");
             NetworkStream networkStream = new NetworkStream(clientSocket);
+            // One decoder for the connection keeps a character split across two reads whole.
+            Decoder decoder = Encoding.Default.GetDecoder();
             while (Socket_Thread_Flag == true)
             {
                 Debug.Log("socket receive\n");
@@ -128,9 +132,9 @@ public class SocketClient : MonoBehaviour
                     if (numberOfBytesRead != 0)
                     {
                         Debug.Log("response comming " + numberOfBytesRead + "\n");
-                        byte[] data = new byte[numberOfBytesRead];
-                        Array.Copy(msg, data, numberOfBytesRead);
-                        string str = Encoding.Default.GetString(data);
+                        char[] chars = new char[decoder.GetCharCount(msg, 0, numberOfBytesRead)];
+                        decoder.GetChars(msg, 0, numberOfBytesRead, chars, 0);
+                        string str = new string(chars);
                         GameManager.instance.SetBuffer(str);
                         Debug.Log("Socket Coming : " + str);
                     }
@@ -152,6 +156,16 @@ public class SocketClient : MonoBehaviour
         catch (SocketException socketException)
         {
             Debug.Log("socket exception" + socketException);
+            // A first connection that cannot be made gets the watchdog and the reconnect, which
+            // retries it as it does a lost one. Later failures are the reconnect's own.
+            if (Socket_Thread_Flag == true && socketChaser == null)
+            {
+                lock (socketQue)
+                {
+                    socketQue.Enqueue(SocketCoroutine.Chaser);
+                    socketQue.Enqueue(SocketCoroutine.Reconnect);
+                }
+            }
         }
     }
 
@@ -195,7 +209,7 @@ public class SocketClient : MonoBehaviour
     /// <summary>
     /// Checks the connection every 5 seconds while it is up. Once it is down, frame time adds up
     /// across every second frame, so els grows at about half real time, and after 10 ERRORSHOOTING
-    /// is called each pass.
+    /// is called each pass. A connection that comes back starts els again.
     /// </summary>
     System.Collections.IEnumerator SocketChaser()
     {
@@ -205,6 +219,7 @@ public class SocketClient : MonoBehaviour
         {
             while (clientSocket != null && clientSocket.Connected)
             {
+                els = 0;
                 Debug.Log("Socket Good");
                 yield return new WaitForSeconds(5f);
             }
@@ -267,9 +282,11 @@ public class SocketClient : MonoBehaviour
         {
             Debug.Log("Out Okay");
             Socket_Thread_Flag = false;
-            clientSocket.Close();
+            // A send can come before the socket thread has made the socket.
+            if (clientSocket != null)
+                clientSocket.Close();
             clientSocket = null;
-            socketQue.Enqueue(SocketCoroutine.Reconnect);
+            lock (socketQue) socketQue.Enqueue(SocketCoroutine.Reconnect);
             Socket_Thread.Abort();
         }
     }

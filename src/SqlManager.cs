@@ -328,8 +328,18 @@ public class SqlManager : MonoBehaviour {
             form1.AddField("userId", GameManager.userId);
 
            
-            WWW webRequest1 = new WWW(startServer, form);
-            yield return webRequest1;
+            bool isDone1 = false;
+            WWW webRequest1 = null;
+            while (!isDone1)
+            {
+                webRequest1 = new WWW(startServer, form1);
+                yield return webRequest1;
+
+                if (webRequest1.error == null)
+                    isDone1 = true;
+                else
+                    Debug.Log("REQUEST ERROR : " + webRequest1.error);
+            }
 
             string responseData1 = Encoding.Default.GetString(webRequest1.bytes, 0, webRequest1.bytes.Length);
 
@@ -611,8 +621,18 @@ public class SqlManager : MonoBehaviour {
         form.AddField("towerId", data.towerId);
 		
         //send data to server
-        WWW request = new WWW(startServer, form);
-		yield return request;
+        bool isDone = false;
+        WWW request = null;
+        while(!isDone)
+        {
+            request = new WWW(startServer, form);
+            yield return request;
+
+            if(request.error == null)
+                isDone = true;
+            else
+                Debug.Log("REQUEST ERROR : " + request.error);
+        }
         //get data from server
         string responseData = Encoding.Default.GetString(request.bytes, 0, request.bytes.Length);
         string fixJson = JsonHelper.fixJson(responseData);

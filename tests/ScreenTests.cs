@@ -134,9 +134,15 @@ public class ScreenTests
             {
                 d.Start();
                 TowerTests.LogIn(d, "alice");
+                // The relay is away when the tower is picked: the first connection fails, the
+                // wifi panel shows, and the game joins once the relay is back.
+                d.server.Relay.Stop();
                 PickTower(d);
                 int tower = MapLump.tempSelectMap.towerId;
-                Assert.True(d.Until(() => d.server.Relay.UsersOf(tower).Contains("alice")), "not joined");
+                Assert.True(d.Until(() => d.gm.wifiCheckPanel.activeSelf, 200), "no wifi panel for a first connection that fails");
+                d.Until(() => false, 40);
+                d.server.Relay.Start(9000);
+                Assert.True(d.Until(() => d.server.Relay.UsersOf(tower).Contains("alice"), 600), "not joined");
 
                 d.server.Stop();
                 d.server.Start(8012, 9000);
@@ -145,8 +151,10 @@ public class ScreenTests
                 Assert.Contains("alice", d.server.Relay.UsersOf(tower));
                 Assert.Null(loaded);
 
-                // The server stays away: after a long loss the game asks for its first scene.
+                // The server stays away: after a long loss (20 s, the earlier losses not counted)
+                // the game asks for its first scene.
                 d.server.Stop();
+                Assert.False(d.Until(() => loaded != null, 340), "reloaded before a whole loss");
                 Assert.True(d.Until(() => loaded != null, 1200), "no reload");
                 Assert.Equal("logo", loaded);
 
