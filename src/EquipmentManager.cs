@@ -50,7 +50,7 @@ public class EquipmentManager : MonoBehaviour {
         int coBagCount = 0;
         for (int i =0; i< characterList.Count; i++)
         {           
-            if(characterBag[i].obj == null && characterBag.Length > i)
+            if(characterBag.Length > i && characterBag[i].obj == null)
             {
                 if (characterList[i].item != Item.ItemType.NONE)
                 {
@@ -255,7 +255,7 @@ public class EquipmentManager : MonoBehaviour {
         int coBagCount = 0;
         for (int i = 0; i < localCharacterList.Count; i++)
         {
-            if (localCharacterBag[i].obj == null && localCharacterBag.Length > i)
+            if (localCharacterBag.Length > i && localCharacterBag[i].obj == null)
             {
                 
                 if (localCharacterList[i].item != Item.ItemType.NONE)

@@ -545,11 +545,11 @@ public class GameManager : MonoBehaviour
             {
                 // The check runs every frame, but it can pay out at most once per period, because
                 // the saved time moves forward when it does. A gap longer than a minute while the
-                // coroutine runs only pays 100, but the time still moves by every whole minute.
+                // coroutine runs pays 100 for every whole minute, as the catch-up above does.
                 if ((float)(DateTime.Now - DateTime.Parse(time)).TotalMilliseconds / gainMilliSec >= 1)
                 {
                     DateTime d = DateTime.Parse(time).AddMinutes((int)((DateTime.Now - DateTime.Parse(time)).TotalMinutes / gainMinute));
-                    int index = 100;
+                    int index = 100 * ((int)(d - DateTime.Parse(time)).TotalMinutes / gainMinute);
                     gold += index;
                     if (gold > maxGold)
                     {
@@ -1347,7 +1347,7 @@ public class GameManager : MonoBehaviour
         Debug.Log(item.data.item);
         // loading blocks a second item action while one is still in progress. For non-local bags
         // it is left true, waiting for the server replies. The only exceptions are a full bag, or
-        // a NONE or EQUIP item that sends nothing.
+        // a USE or NONE item that sends nothing.
         if (!loading)
         {
             instance.loading = true;
@@ -1531,7 +1531,7 @@ public class GameManager : MonoBehaviour
             }
         }
         // Local bag actions finish at once, so the lock is released here.
-        if(bag.type == InventoryBag.BagType.LOCAL || item.data.equipType == Item.EquipType.USE) // a stored potion sends nothing
+        if(bag.type == InventoryBag.BagType.LOCAL || item.data.equipType == Item.EquipType.USE || item.data.item == Item.ItemType.NONE) // a stored potion or a NONE item sends nothing
         {
             this.loading = false;
         }

@@ -557,8 +557,8 @@ public class InventoryManager : MonoBehaviour
         float els = 0;
         float time = 0.2f;
         Image bg = tr.GetComponent<Image>();
-        // GetComponentInChildren also searches tr itself, so x can be the same Image as bg.
-        Image x = tr.GetComponentInChildren<Image>();
+        // The icon is the marker's child; GetComponentInChildren would find bg on tr itself.
+        Image x = tr.GetChild(0).GetComponent<Image>();
         while (els < time)
         {
             els += Time.deltaTime;

@@ -50,6 +50,7 @@ public class SelectCharacterGotcha : MonoBehaviour
             Destroy(paperList[i].gameObject);
         }
         paperList.Clear();
+        envelopeOpen = false;
         PaperInit();
         hireButton.GetComponent<Button>().interactable = true;
         closeButton.interactable = true;

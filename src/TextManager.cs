@@ -35,8 +35,8 @@ public class TextManager : MonoBehaviour , IPointerClickHandler {
     {
         if (buffer.Count != 0)
         {
-            // Timer starts at zero, so the first message starts on the second frame, once the
-            // timer has dropped below zero.
+            // The timer runs on while the queue is empty, so a message queued after the last one
+            // has shown its 5 seconds starts at once.
             if (timer <0 || click)
             {
                 // Stops the letters of the previous message so two animations never write to the
@@ -48,9 +48,8 @@ public class TextManager : MonoBehaviour , IPointerClickHandler {
                 tempCoroutine = TextAnimation(buffer.Dequeue());
                 StartCoroutine(tempCoroutine);
             }
-            timer -= Time.deltaTime;
         }
-        
+        timer -= Time.deltaTime;
     }
 
     public void SetGameText(string infor)

@@ -137,9 +137,10 @@ public class Tutorial : MonoBehaviour
     else if (updown == UpOrDown.Bottom)
       tp.anchoredPosition += new Vector2(0, -t.rect.height - tp.rect.height / 2 - 5);
 
-    // sorting stays 0 when this method adds the Canvas. ButtonFadeOut reads 0 as "added here" and
-    // destroys the Canvas and raycaster. Any other value is restored instead.
-    int sorting = 0;
+    // sorting stays int.MinValue, no sorting order a Canvas takes, when this method adds the
+    // Canvas. ButtonFadeOut reads it as "added here" and destroys the Canvas and raycaster. Any
+    // other value is restored instead.
+    int sorting = int.MinValue;
     if (target.GetComponent<Canvas>() == null)
     {
       Canvas ca = target.AddComponent<Canvas>();
@@ -200,7 +201,7 @@ public class Tutorial : MonoBehaviour
   /// Undoes ButtonFadeIn. It fades the background when end or BGOff is set, detaches the stored
   /// listener, and restores or removes the sorting Canvas.
   /// </summary>
-  public void ButtonFadeOut(GameObject tutorialPanel, GameObject target, TutorialOrder order, Button nextButton = null, bool end = false, int sorting = 0, bool BGOff = false)
+  public void ButtonFadeOut(GameObject tutorialPanel, GameObject target, TutorialOrder order, Button nextButton = null, bool end = false, int sorting = int.MinValue, bool BGOff = false)
   {
     // end fades out and also removes the overlay's raycaster, so input passes through again. BGOff
     // fades only and leaves the raycaster in place.
@@ -224,9 +225,9 @@ public class Tutorial : MonoBehaviour
       nextButton.onClick.RemoveListener(actions[order]);
     }
 
-    // 0 means the Canvas was added by ButtonFadeIn, so it is removed with its raycaster. The
-    // raycaster goes first because it depends on the Canvas.
-    if (sorting == 0)
+    // int.MinValue means the Canvas was added by ButtonFadeIn, so it is removed with its
+    // raycaster. The raycaster goes first because it depends on the Canvas.
+    if (sorting == int.MinValue)
     {
       Destroy(target.GetComponent<GraphicRaycaster>());
       Destroy(target.GetComponent<Canvas>());

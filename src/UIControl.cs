@@ -437,12 +437,12 @@ public class UIControl : MonoBehaviour
                             {
                                 // Characters spawned at any other section start that section's
                                 // battle. Their position is taken from the section's screen point
-                                // mapped into the map rectangle.
+                                // mapped into the section's own rectangle, their parent's.
                                 Transform section = Tower.floor[mapDatas[i].floor - 1].sections[mapDatas[i].section - 1].transform;
                                 Tower.floor[mapDatas[i].floor - 1].sections[mapDatas[i].section - 1].BattleStart();
                                 Vector3 screenPos = Camera.main.WorldToScreenPoint(section.transform.position);
                                 Vector2 WorldObject_ScreenPosition;
-                                RectTransformUtility.ScreenPointToLocalPointInRectangle(GameManager.instance.map.GetComponent<RectTransform>(), screenPos, Camera.main, out WorldObject_ScreenPosition);
+                                RectTransformUtility.ScreenPointToLocalPointInRectangle(section.GetComponent<RectTransform>(), screenPos, Camera.main, out WorldObject_ScreenPosition);
                                 characterManager[mapDatas[i].userId] = Instantiate
                                     (CharacterManager.characterList[(StatData.Character)mapDatas[i].characterStyle].playerPrefab,
                                     (section.position),
@@ -490,13 +490,15 @@ public class UIControl : MonoBehaviour
                                 Debug.LogWarning("Clear");
                             }
 
-                            // Stats are read before SetPlayerSet, and the section on the next
-                            // lines is read from the same stats object after that call.
+                            // Stats are read before SetPlayerSet, so the old section is kept
+                            // for the move; the section on the next lines is read from the same
+                            // stats object after that call.
                             Stats characterStats = characterManager[mapDatas[i].userId].GetComponentInChildren<Stats>();
-                            Tower.floor[characterStats.curFloor - 1].sections[characterStats.curSection - 1].BattleEnd();
+                            Section preSection = Tower.floor[characterStats.curFloor - 1].sections[characterStats.curSection - 1];
+                            preSection.BattleEnd();
                             GameManager.instance.SetPlayerSet(characterManager[mapDatas[i].userId], mapDatas[i]);
                             Transform section = Tower.floor[characterStats.curFloor - 1].sections[characterStats.curSection - 1].transform;
-                            StartCoroutine(MoveCharacter(characterManager[mapDatas[i].userId], section, Tower.floor[characterStats.curFloor - 1].sections[characterStats.curSection - 1]));
+                            StartCoroutine(MoveCharacter(characterManager[mapDatas[i].userId], section, preSection));
                             GameManager.instance.inventoryManager.Socket = true;
                         }
                     }

@@ -8,8 +8,8 @@ public class userData
     public int gold;
     public string time;
     public bool isNew;
-    public StatData Copy()
+    public userData Copy()
     {
-        return (StatData)this.MemberwiseClone();
+        return (userData)this.MemberwiseClone();
     }
 }

@@ -234,6 +234,8 @@ public class AfterBattleTests
             int[] kept = d.scene.inv.localInventory.Select(i => (int)i.item).OrderBy(i => i).ToArray();
             Assert.Equal(4, kept.Length);
             Assert.Equal(4, d.scene.inv.closePrefabList.Count);
+            // Each lost item's cover darkens its slot (the icon on it is its child).
+            Assert.True(d.Until(() => d.scene.inv.closePrefabList.All(c => c.GetComponent<UnityEngine.UI.Image>().color.ToString() == "RGBA(0.000, 0.000, 0.000, 0.800)"), 40), "a cover did not darken");
 
             d.Run("click closeResultButton");
             Assert.True(d.Until(() => !d.gm.battleResultPanel.activeSelf && d.gm.battleInventory.activeSelf), "no bag editor");

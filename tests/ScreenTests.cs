@@ -85,6 +85,13 @@ public class ScreenTests
             Assert.True(line.text.Length < full.Length, "a click did not skip to the next text");
             Assert.Equal(0, TextManager.buffer.Count);
             Assert.True(d.Until(() => line.text == full, 40));
+            // Long after the last text, the next one starts at once.
+            for (int i = 0; i < 120; i++) d.Frame();
+            d.Run("click characterBag0");
+            d.Run("click unEquipButton");
+            Assert.True(d.Until(() => TextManager.buffer.Count > 0 || line.text != full), "no second text");
+            d.Frame();
+            Assert.True(line.text.Length < full.Length, "the next text waited");
             lock (d.server.State.Sync) Assert.Equal((int)Item.ItemType.WOODARMOR, d.server.State.Users["bob"].Equip.character1);
         }
     }

@@ -8,6 +8,7 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -51,6 +52,12 @@ public class TowerTests
     static Transform Section(int floor, int section)
     {
         return Tower.floor[floor - 1].sections[section - 1].transform;
+    }
+
+    /// <summary>The clip the section's battle Animator is in (the stand-in keeps it private).</summary>
+    static string BattleShown(int floor, int section)
+    {
+        return (string)typeof(Animator).GetField("state", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Tower.floor[floor - 1].sections[section - 1].battle);
     }
 
     [Fact]
@@ -158,6 +165,14 @@ public class TowerTests
             Assert.True(d.Until(() => Figure(d, "carol") != null));
             Assert.Same(Section(1, 2), Figure(d, "carol").transform.parent);
             Assert.Equal("carol", Figure(d, "carol").GetComponentsInChildren<Text>().Single(t => t.name == "UserID").text);
+            Assert.Equal(Section(1, 2).position, Figure(d, "carol").transform.position);
+
+            // Her battle there starts (after alice came) and ends: she moves on, and 1-2's is over.
+            carol.Send("eventStart", "{\"towerId\":1,\"floor\":1,\"section\":2,\"state\":\"BATTLE\",\"send\":2,\"userId\":\"carol\"}");
+            Assert.True(d.Until(() => BattleShown(1, 2) == "BattleStart"));
+            carol.Send("battleEnd", carol.Post("battleEnd", "maxFloor", "2", "curFloor", "1", "curSection", "2"));
+            Assert.True(d.Until(() => Figure(d, "carol").transform.parent == Section(1, 3), 200), "carol did not move");
+            Assert.Equal("BattleEnd", BattleShown(1, 2));
 
             // bob starts a run: his figure walks in at 1-1.
             bob.Send("startGame", bob.Post("gameStart", "maxFloor", "2", "character", "6"));

@@ -113,6 +113,7 @@ public class TutorialTests
             Next(d);
             Step(d, "구간마다 몬스터 또는");
             Next(d);
+            Assert.True(d.gm.battleCanvas.GetComponent<Canvas>() != null, "the battle's own Canvas was taken away");
             Step(d, "플레이어의 상태가 나와있습니다.");
             Next(d);
             Step(d, "플레이어의 생명력입니다.");
