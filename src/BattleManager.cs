@@ -360,7 +360,8 @@ public class BattleManager : MonoBehaviour
             }
         }
 
-        for (int i = 0; i < UnityEngine.Random.Range(data.minCount, data.maxCount + 1); i++)
+        int monsterCount = UnityEngine.Random.Range(data.minCount, data.maxCount + 1);
+        for (int i = 0; i < monsterCount; i++)
         {
             // An empty charac list makes Random.Range(0, 0) return 0, and indexing it then throws.
             MakeMonster(charac[UnityEngine.Random.Range(0, charac.Count)], 1, data.minLv, data.maxLv);

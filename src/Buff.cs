@@ -301,7 +301,7 @@ public class Buff : MonoBehaviour
 
             case BuffType._GLUEARMOR:
                 desc = "끈적한 갑옷을 입었습니다. 피격시 상대에게 \"끈적함\" 효과를 줍니다.";
-                buffName = "상처 내기";
+                buffName = "끈적한 갑옷";
                 countText.text = string.Empty;
                 break;
 
@@ -484,7 +484,7 @@ public class Buff : MonoBehaviour
                     break;
 
                 case BuffType.STUN:
-                    if (targetEffect != null)
+                    if (targetEffect != null && isActive == false)
                     {
                         targetEffect.GetComponent<RectTransform>().anchoredPosition += new Vector2(0, _target.GetComponent<RectTransform>().rect.height / 2);
                     }
@@ -507,11 +507,13 @@ public class Buff : MonoBehaviour
                         _target.AttackSpeedSet();
                     }
                     else if (_target.myBuff.ContainsKey(BuffType.GOODTEMP)){
-                        DeActiveBuff(BuffType.FROZEN, count);
+                        _target.DropBuff(type);
                     }else if (_target.myBuff.ContainsKey(BuffType.FIRE))
                     {
+                        // Dropped before GOODTEMP comes, whose removal of FROZEN would divide out
+                        // a factor never applied.
+                        _target.DropBuff(type);
                         _target.GetBuff(BuffType.GOODTEMP, caster);
-                        DeActiveBuff(BuffType.FROZEN, count);
                     }
                     break;
 
@@ -545,14 +547,14 @@ public class Buff : MonoBehaviour
                     }
                     else if (_target.myBuff.ContainsKey(BuffType.GOODTEMP))
                     {
-                        DeActiveBuff(BuffType.FIRE, count);
+                        _target.DropBuff(type);
                     }else if (_target.myBuff.ContainsKey(BuffType.FROZEN))
                     {
                         _target.GetBuff(BuffType.GOODTEMP, caster);
-                        DeActiveBuff(BuffType.FIRE, count);
+                        _target.DropBuff(type);
                     }else if (_target.myBuff.ContainsKey(BuffType.WETNESS))
                     {
-                        DeActiveBuff(BuffType.FIRE, count);
+                        _target.DropBuff(type);
                     }
                     
                     break;
@@ -677,8 +679,8 @@ public class Buff : MonoBehaviour
                     float temp2 = ((float)_target.data.currentHP / (float)_target.GetHP());
                     float temp3 = value;
                     // A zero value means the buff is being applied for the first time, so there is
-                    // no previous factor to divide out. The same pattern is used in the
-                    // SHIELDBREAK, WARM and _FIREARMOR cases below.
+                    // no previous factor to divide out. The same pattern is used in the WARM
+                    // and _FIREARMOR cases below.
                     if (temp3 != 0)
                     {
                         _target.health /= temp3;
@@ -693,10 +695,11 @@ public class Buff : MonoBehaviour
                     break;
 
                 case BuffType.SHIELDBREAK:
+                    // isActive, not a zero value, tells a restack: a shield broken down to 0
+                    // stays broken.
                     float temp4 = value;
-                    if (temp4 != (float)0)
+                    if (isActive)
                     {
-                        _target.def /= temp4;
                         value = (temp4 - num);
                     }
                     else
@@ -716,13 +719,15 @@ public class Buff : MonoBehaviour
                         else
                             value = 1 - maxValue;
                     }
-                    _target.def *= value;
+                    // def is this buff's factor alone, so it is set rather than multiplied: a
+                    // factor of 0 could not be divided back out.
+                    _target.def = value;
 
                     // Breaking the shield also removes any active GUARD and shows the lost guard
                     // amount as text.
                     if (_target.myBuff.ContainsKey(BuffType.GUARD))
                     {
-                        BattleManager.instance.BattleTextEffect("-" + (int)_target.myBuff[BuffType.GUARD].value, transform, BattleManager.TextEffect.Guard);
+                        BattleManager.instance.BattleTextEffect("-" + (int)_target.myBuff[BuffType.GUARD].value, _target.transform, BattleManager.TextEffect.Guard);
                         _target.DropBuff(BuffType.GUARD);
                     }
                     break;
@@ -1045,7 +1050,7 @@ public class Buff : MonoBehaviour
                     break;
 
                 case BuffType.SHIELDBREAK:
-                    _target.def /= value;
+                    _target.def = 1;
                     _target.DropBuff(type);
                     break;
 

@@ -298,7 +298,7 @@ public class BuffUI : MonoBehaviour, IPointerClickHandler {
     }
 
     /// <summary>
-    /// Destroys every buff object, but the keys stay in myBuff pointing at destroyed objects.
+    /// Destroys every buff object and takes its key out of myBuff.
     /// </summary>
     public void AllDeleteBuff<T>(T target, Dictionary<Buff.BuffType, Buff> myBuff)
     {
@@ -314,6 +314,7 @@ public class BuffUI : MonoBehaviour, IPointerClickHandler {
             if (myBuff.ContainsKey(deleteName[i]) == true)
             {
                 Destroy(myBuff[deleteName[i]].gameObject);
+                myBuff.Remove(deleteName[i]);
             }
         }
     }

@@ -61,12 +61,12 @@ public class HPBar : MonoBehaviour
         preR = hpImage.fillAmount;
         while (true)
         {
-            // On damage, hpImage drops right away, hpImageG drops by the same amount, and hpImageY
-            // keeps easing down toward it.
+            // On damage, hpImage and hpImageG drop to the new ratio right away (a heal's lead
+            // included), and hpImageY keeps easing down toward it.
             if (preR > statData.currentHP / stats.GetHP())
             {
                 hpImage.fillAmount = statData.currentHP / stats.GetHP();
-                hpImageG.fillAmount = hpImageG.fillAmount - (preR - statData.currentHP / stats.GetHP());
+                hpImageG.fillAmount = statData.currentHP / stats.GetHP();
                 preR = hpImage.fillAmount;
             }
             // Lerp by deltaTime closes about deltaTime of the remaining gap each frame, e.g. about

@@ -403,10 +403,10 @@ public class Stats : MonoBehaviour, IPointerClickHandler {
     }
 
     /// <summary>
-    /// Drives the damage side of the shared bar. When HP drops, the red fill snaps to the new
-    /// ratio, the green fill drops by the same amount, and the yellow fill eases down behind them.
-    /// For example, going from 0.8 to 0.5 sets red to 0.5, lowers green by 0.3, and yellow trails
-    /// from 0.8.
+    /// Drives the damage side of the shared bar. When HP drops, the red and green fills snap to the
+    /// new ratio (green also when a heal's lead was still ahead of red), and the yellow fill eases
+    /// down behind them. For example, going from 0.8 to 0.5 sets red and green to 0.5, and yellow
+    /// trails from 0.8.
     /// </summary>
     IEnumerator HPYBarAnimation() {
         if (location == Location.Left) {
@@ -418,7 +418,7 @@ public class Stats : MonoBehaviour, IPointerClickHandler {
                 // new damage, so a heal never lowers green here.
                 if (BattleManager.preRPlayer > (data.currentHP / GetHP())) {
                     hpImage.fillAmount = (data.currentHP / GetHP());
-                    hpImageG.fillAmount -= (BattleManager.preRPlayer - (data.currentHP / GetHP()));
+                    hpImageG.fillAmount = (data.currentHP / GetHP());
                     BattleManager.preRPlayer = hpImage.fillAmount;
                 }
 
@@ -435,7 +435,7 @@ public class Stats : MonoBehaviour, IPointerClickHandler {
                 hpText.text = string.Format("{0:0}", GetHP()) + "  /  " + string.Format("{0:0}", data.currentHP);
                 if (BattleManager.preRMonster > (data.currentHP / GetHP())) {
                     hpImage.fillAmount = (data.currentHP / GetHP());
-                    hpImageG.fillAmount -= (BattleManager.preRMonster - (data.currentHP / GetHP()));
+                    hpImageG.fillAmount = (data.currentHP / GetHP());
                     BattleManager.preRMonster = hpImage.fillAmount;
                 }
                 hpImageY.fillAmount = Mathf.Lerp(hpImageY.fillAmount, hpImage.fillAmount, Time.deltaTime);
@@ -552,7 +552,7 @@ public class Stats : MonoBehaviour, IPointerClickHandler {
         if (location == Location.Left) {
             float f = Random.Range(0f, 100f);
             if (cardPercentage[Card.CardType.GUARDCARD] > f) {
-                BattleManager.instance.GetCard(Card.CardType.ATTACKCARD, this, 1);
+                BattleManager.instance.GetCard(Card.CardType.GUARDCARD, this, 1);
             }
         }
     }
@@ -904,12 +904,12 @@ public class Stats : MonoBehaviour, IPointerClickHandler {
     }
 
     /// <summary>
-    /// For AllEnemy skills, one bullet goes to each target, each rotated a further bulletData.angle
-    /// degrees. Otherwise multiShot bullets each pick a target. No bullet is made when the target
-    /// list is empty.
+    /// For AllEnemy and AllAlly skills, one bullet goes to each target, each rotated a further
+    /// bulletData.angle degrees. Otherwise multiShot bullets each pick a target. No bullet is made
+    /// when the target list is empty.
     /// </summary>
     public virtual void AttackFromBulletLoc(List<Stats> target, Transform bulletLoc,GameObject bullet,BulletData bulletData,StatData attackData, RangeAttack.RangeType type,Skill.SkillCasting casting,Skill skill) {
-        if (skill.target == Skill.SkillTarget.AllEnemy) {
+        if (skill.target == Skill.SkillTarget.AllEnemy || skill.target == Skill.SkillTarget.AllAlly) {
             for (int i = 0; i < target.Count; i++) {
                 Stats targetCharacter=null;
                 targetCharacter = target[i];
@@ -977,11 +977,15 @@ public class Stats : MonoBehaviour, IPointerClickHandler {
                         darkCnt++;
                     }
                     for (int j = 0; j < darkCnt; j++) {
+                        // Each bullet starts from the casting as given, so only the extra hit
+                        // changes.
+                        RangeAttack.RangeType bulletType = type;
+                        Skill.SkillCasting bulletCasting = casting;
                         if (myBuff.ContainsKey(Buff.BuffType._DEXHAND) && j + 1 == darkCnt && casting.target == Skill.SkillTarget.Enemy) {
-                            type = RangeAttack.RangeType.SKILL;
-                            casting.valueType = Skill.SkillValueType.FIX;
-                            casting.value = myBuff[Buff.BuffType._DEXHAND].value;
-                            casting.buff= Buff.BuffType.NORMAL;
+                            bulletType = RangeAttack.RangeType.SKILL;
+                            bulletCasting.valueType = Skill.SkillValueType.FIX;
+                            bulletCasting.value = myBuff[Buff.BuffType._DEXHAND].value;
+                            bulletCasting.buff= Buff.BuffType.NORMAL;
 
                         }
                         GameObject b = Instantiate(bullet, Vector3.zero, bulletLoc.rotation, bulletLoc);
@@ -994,11 +998,11 @@ public class Stats : MonoBehaviour, IPointerClickHandler {
 
                         RangeAttack range = b.GetComponent<RangeAttack>();
                         if (Random.Range(0f, 100f) < attackData.criticalPer || targetCharacter.myBuff.ContainsKey(Buff.BuffType.TARGET)) {
-                            range.SetRange(targetCharacter, this, type, true, bulletData, attackData, casting);
+                            range.SetRange(targetCharacter, this, bulletType, true, bulletData, attackData, bulletCasting);
                             SoundPlay(State.CRITICAL);
                         }
                         else {
-                            range.SetRange(targetCharacter, this, type, false, bulletData, attackData, casting);
+                            range.SetRange(targetCharacter, this, bulletType, false, bulletData, attackData, bulletCasting);
                             SoundPlay(State.ATTACK);
                         }
                     }
@@ -1209,7 +1213,7 @@ public class Stats : MonoBehaviour, IPointerClickHandler {
                     }
                     if (i == target.Count) {
                         allDie = true;
-                        yield break;
+                        break;
                     }
 
                     if (maxValue < item.data.Agro) {
@@ -1668,6 +1672,7 @@ public class Stats : MonoBehaviour, IPointerClickHandler {
         for (int i = 0; i < enemys.Count; i++) {
             enemys[i].EnemyDeathReactBuff(this);
         }
+        DropBuff(Buff.BuffType.EATTING);
 
         if(target != null) {
             target.KillReactBuff(this);
@@ -1683,14 +1688,13 @@ public class Stats : MonoBehaviour, IPointerClickHandler {
     }
 
     /// <summary>
-    /// A dying enemy's EATTING value is healed to every opposing fighter, then removed from the
-    /// dead fighter's buffs.
+    /// A dying enemy's EATTING value is healed to every opposing fighter; DieReactBuff then drops it
+    /// from the dead fighter's buffs.
     /// </summary>
     public void EnemyDeathReactBuff(Stats target) {
         if(target != null) {
             if (target.myBuff.ContainsKey(Buff.BuffType.EATTING)) {
                 RecoveryHP(target.myBuff[Buff.BuffType.EATTING].value);
-                target.myBuff.Remove(Buff.BuffType.EATTING);
             }
 
             if (myBuff.ContainsKey(Buff.BuffType.BEGGING)) {

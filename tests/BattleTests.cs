@@ -246,4 +246,126 @@ public class BattleTests
             Assert.Empty(bm.playerObjects.Intersect(birds));
         }
     }
+
+    [Fact]
+    public void ABuffThatIsBlockedOrCancelledLeavesNothingBehindAndABrokenShieldMends()
+    {
+        using (Driver d = new Driver())
+        {
+            BattleManager bm = Enter(d);
+            Stats hero = bm.playerST, slime = bm.monsterObjects[0];
+            // Good temperature blocks frost and fire: neither stays.
+            slime.GetBuff(Buff.BuffType.GOODTEMP, "test");
+            slime.GetBuff(Buff.BuffType.FROZEN, "test");
+            slime.GetBuff(Buff.BuffType.FIRE, "test");
+            Assert.Equal(new[] { Buff.BuffType.GOODTEMP }, slime.myBuff.Keys.ToArray());
+            // Wetness blocks fire; frost on a burning hero: both go, good temperature comes, speed is whole.
+            hero.GetBuff(Buff.BuffType.WETNESS, "test");
+            hero.GetBuff(Buff.BuffType.FIRE, "test");
+            Assert.False(hero.myBuff.ContainsKey(Buff.BuffType.FIRE));
+            hero.DropBuff(Buff.BuffType.WETNESS);
+            hero.GetBuff(Buff.BuffType.FIRE, "test");
+            hero.GetBuff(Buff.BuffType.FROZEN, "test");
+            Assert.Equal(new[] { Buff.BuffType.GOODTEMP }, hero.myBuff.Keys.ToArray());
+            Assert.Equal(1, hero.frozen);
+
+            // A shield break without a cap, broken to 0 and hit again, gives the defence back whole.
+            BuffManager.buffList[Buff.BuffType.SHIELDBREAK].GetComponent<Buff>().maxValue = 0;
+            for (int i = 0; i < 2; i++) slime.GetBuff(Buff.BuffType.SHIELDBREAK, "test", 0, 0.4f);
+            Assert.Equal(0.2, slime.def, 4);
+            for (int i = 0; i < 2; i++) slime.GetBuff(Buff.BuffType.SHIELDBREAK, "test", 0, 0.4f);
+            Assert.Equal(0, slime.def);
+            slime.DeActiveBuff(Buff.BuffType.SHIELDBREAK);
+            Assert.Equal(1, slime.def);
+        }
+    }
+
+    [Fact]
+    public void AMenuMarkedMonstersDeathHealsEveryFighterOfTheOtherSide()
+    {
+        using (Driver d = new Driver())
+        {
+            BattleManager bm = Enter(d, "0");
+            Stats slime = bm.monsterObjects[0];
+            slime.GetBuff(Buff.BuffType.STUN, "test", 100);
+            Assert.True(Started(d));
+            // The hero's side with two birds called, each 10 short of full; the slime's menu is worth 4.
+            bm.MakePlayerAlly(StatData.Character.RedBird, 1, 2, bm.playerST);
+            foreach (Stats s in bm.playerObjects) s.data.currentHP = s.GetHP() - 10;
+            slime.GetBuff(Buff.BuffType.EATTING, "test");
+            slime.myBuff[Buff.BuffType.EATTING].value = 4;
+            slime.Damaged(1000, bm.playerST, true);
+            Assert.All(bm.playerObjects, s => Assert.Equal(s.GetHP() - 6, s.data.currentHP));
+            Assert.False(slime.myBuff.ContainsKey(Buff.BuffType.EATTING));
+        }
+    }
+
+    [Fact]
+    public void AHitDuringAHealsEaseShowsTheHpLeft()
+    {
+        using (Driver d = new Driver())
+        {
+            BattleManager bm = Enter(d);
+            Stats hero = bm.playerST;
+            foreach (Stats monster in bm.monsterObjects) monster.GetBuff(Buff.BuffType.STUN, "test", 100);
+            HPBar own = hero.hpBar.GetComponent<HPBar>();
+            hero.Damaged(hero.GetHP() / 2, (Stats)null, true);
+            d.Until(() => false, 5);
+            hero.RecoveryHP(hero.GetHP() * 0.4f);
+            d.Until(() => false, 10);
+            hero.Damaged(hero.GetHP() * 0.3f, (Stats)null, true);
+            d.Until(() => false, 60);
+            float ratio = hero.data.currentHP / hero.GetHP();
+            Assert.InRange(bm.hpImage.fillAmount, ratio - 0.01f, ratio + 0.01f);
+            Assert.InRange(own.hpImage.fillAmount, ratio - 0.01f, ratio + 0.01f);
+        }
+    }
+
+    [Fact]
+    public void AChargerWhoseTargetsDiedWhileItWasStunnedWalksBack()
+    {
+        using (Driver d = new Driver())
+        {
+            // A fighter charges at a lump (before the battle starts, so no turn loop moves either);
+            // stunned on the way, it sees the lump die.
+            BattleManager bm = Enter(d, "13");
+            Stats lump = bm.monsterObjects.Single(m => m.parent == null).units[0];
+            bm.MakeMonster(StatData.Character.FIGHTER, 1, 1, 1);
+            Stats fighter = bm.monsterObjects.Last();
+            d.Frame();
+            fighter.data.attSpeed = 4;
+            fighter.SkiilAnimation(fighter.mySkill.Single(s => s.attType == Skill.AttackType.Charge), new System.Collections.Generic.List<Stats> { lump });
+            Assert.True(fighter.isMove);
+            fighter.GetBuff(Buff.BuffType.STUN, "test", 0.75f);
+            lump.Damaged(1000, bm.playerST);
+            Assert.True(d.Until(() => lump.isDieAnimationEnd, 14));
+            Assert.True(d.Until(() => fighter.charge == null && !fighter.isMove, 12), "the charger stood still");
+            Assert.Equal(fighter.originalPos, fighter.transform.parent.position);
+        }
+    }
+
+    [Fact]
+    public void DexHandAddsOneFixedHitAShotAndAnAllAllySkillHitsEachAlly()
+    {
+        using (Driver d = new Driver())
+        {
+            BattleManager bm = Enter(d, "1");
+            Stats bird = bm.monsterObjects.Single();
+            d.Frame();
+            Skill storm = bird.mySkill.Single(s => s.skillOrNormal == Skill.SkillOrNormal.SKILL);
+            bird.GetBuff(Buff.BuffType._DEXHAND, "test", 0, 4);
+            bird.currentSkillTarget = bm.playerObjects;
+            bird.SkillCast(storm.animationName);
+            RangeAttack[] shots = bm.bulletPool.GetComponentsInChildren<RangeAttack>();
+            Assert.Equal(6, shots.Length);
+            Assert.Equal(3, shots.Count(s => s.type == RangeAttack.RangeType.SKILL && s.skill.valueType == Skill.SkillValueType.FIX && s.skill.value == 4));
+            Assert.Equal(3, shots.Count(s => s.skill.valueType == Skill.SkillValueType.MULTI));
+
+            storm.target = Skill.SkillTarget.AllAlly;
+            bm.MakeMonster(StatData.Character.RedBird, 1, 1, 1);
+            bird.currentSkillTarget = bm.monsterObjects;
+            bird.SkillCast(storm.animationName);
+            Assert.Equal(8, bm.bulletPool.GetComponentsInChildren<RangeAttack>().Length);
+        }
+    }
 }

@@ -98,6 +98,8 @@ public class EventTests
         using (RawPlayer bob = new RawPlayer("bob", 1))
         {
             AfterBattleTests.EnterBattle(d);
+            // The slimes stand still: their glue wets the hero, and wet fighters do not catch fire.
+            foreach (Stats monster in d.scene.bm.monsterObjects) monster.GetBuff(Buff.BuffType.STUN, "test", 100);
             // The fire card burns the player's own section (a drop on the battle's background).
             Play(d, Card.CardType.FIRECARD, d.scene.bm.backGround);
             Assert.True(d.Until(() => d.gm.map.GetComponentsInChildren<MapEffect>().Length > 0), "no flight to the section");
@@ -153,6 +155,8 @@ public class EventTests
         using (RawPlayer bob = new RawPlayer("bob", 1))
         {
             AfterBattleTests.EnterBattle(d);
+            // The slimes stand still: their glue wets the hero, and wet fighters do not catch fire.
+            foreach (Stats monster in d.scene.bm.monsterObjects) monster.GetBuff(Buff.BuffType.STUN, "test", 100);
             // Every client of the tower sees my battle on my section.
             Assert.True(d.Until(() => bob.Received().Contains("\"state\":\"BATTLE\"")), "bob was not told");
             bob.Send("startGame", bob.Post("gameStart", "maxFloor", "2", "character", "6"));
