@@ -145,6 +145,11 @@ public class SocketClient : MonoBehaviour
                         Out();
                     }
                 }
+                catch (ThreadAbortException)
+                {
+                    // Out's abort of this thread ends it here. A second Out could come after the
+                    // reconnect has started the next thread, and would drop that one.
+                }
                 catch
                 {
                     // Any read error tears down the socket and queues a reconnect. The flag

@@ -150,6 +150,9 @@ public class ScreenTests
                 d.Until(() => false, 40);
                 d.server.Relay.Start(9000);
                 Assert.True(d.Until(() => d.server.Relay.UsersOf(tower).Contains("alice"), 600), "not joined");
+                // Both reconnects of that loss end (a frame apart) before the next loss.
+                Assert.True(d.Until(() => !d.gm.wifiCheckPanel.activeSelf, 400), "the wifi panel stayed after joining");
+                d.Until(() => false, 20);
 
                 d.server.Stop();
                 d.server.Start(8012, 9000);
