@@ -549,7 +549,7 @@ public class GameManager : MonoBehaviour
                 if ((float)(DateTime.Now - DateTime.Parse(time)).TotalMilliseconds / gainMilliSec >= 1)
                 {
                     DateTime d = DateTime.Parse(time).AddMinutes((int)((DateTime.Now - DateTime.Parse(time)).TotalMinutes / gainMinute));
-                    int index = 100 * ((int)(d - DateTime.Parse(time)).TotalMinutes / gainMinute);
+                    int index = 100 * (int)(d - DateTime.Parse(time)).TotalMinutes;
                     gold += index;
                     if (gold > maxGold)
                     {
